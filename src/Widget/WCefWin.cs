@@ -1,0 +1,176 @@
+namespace SpeedBall.Widget
+{
+    using System;
+    using System.CodeDom.Compiler;
+    using System.ComponentModel;
+    using System.Diagnostics;
+    using System.Threading;
+    using System.Web;
+    using System.Windows;
+    using System.Windows.Annotations;
+    using System.Windows.Controls;
+    using System.Windows.Controls.Primitives;
+    using System.Windows.Ink;
+    using System.Windows.Markup;
+    using System.Windows.Media.Animation;
+    using System.Windows.Media.Effects;
+    using System.Windows.Media.Media3D;
+    using System.Windows.Media.TextFormatting;
+
+    /// <summary>
+    /// Test window that hosts a native CEF browser through CelWrap on a separate STA thread.
+    /// </summary>
+    public class WCefWin : System.Windows.Window, IComponentConnector
+    {
+        /// <summary>
+        /// Kept in a static field so the delegate handed to native code is not garbage-collected
+        /// while the browser can still call it.
+        /// </summary>
+        public static CelWrap.delegate_fp_cef_wraper_callback static_callback;
+        internal System.Windows.Controls.Button button;
+        internal System.Windows.Controls.Button button1;
+        internal System.Windows.Controls.Button button2;
+        internal System.Windows.Controls.Button btnclose;
+        private bool _contentLoaded;
+
+        public WCefWin()
+        {
+            this.InitializeComponent();
+        }
+
+        private void button_Click(object sender, RoutedEventArgs e)
+        {
+            base.Title = "cef title";
+            AnimationTimeline animation = new DoubleAnimation { From = 150.0, To = 320.0, Duration = TimeSpan.FromSeconds(5.0) };
+            this.button.BeginAnimation(FrameworkElement.WidthProperty, animation);
+        }
+
+        private void button1_Click(object sender, RoutedEventArgs e)
+        {
+            // nBrowserId is zero until the browser thread has finished creating the browser.
+            CelWrap.cef_wraper_run_js(this.nBrowserId, "alert(123456);");
+        }
+
+        private void button2_Click(object sender, RoutedEventArgs e)
+        {
+            CelWrap.cef_wraper_show_devtool(this.nBrowserId);
+        }
+
+        private void btnclose_Click(object sender, RoutedEventArgs e)
+        {
+            base.Close();
+        }
+
+        private static int cef_callback(int browserhandle, int category, string content, IntPtr response)
+        {
+            // Category 5 writes the response before running script; category 7 opens http(s) links
+            // in the default browser and reports it as handled.
+            if (category == 5)
+            {
+                CelWrap.WriteResponse(response, "0000");
+                CelWrap.cef_wraper_run_js(browserhandle, "alert(123)");
+            }
+            else if (category == 7)
+            {
+                Uri uri;
+                // Only absolute http or https URIs are passed to Process.Start; anything else is
+                // ignored but still returns 1.
+                if (Uri.TryCreate(content, UriKind.Absolute, out uri) && ((uri.Scheme == Uri.UriSchemeHttp) || (uri.Scheme == Uri.UriSchemeHttps)))
+                {
+                    Process.Start(uri.AbsoluteUri);
+                }
+                return 1;
+            }
+            // Zero for every other category.
+            return 0;
+        }
+
+        public IntPtr GetBrowserWnd()
+        {
+            return new IntPtr(this.nBrowserId);
+        }
+
+        public IntPtr GetWndHandle()
+        {
+            return new System.Windows.Interop.WindowInteropHelper(this).Handle;
+        }
+
+        [DebuggerNonUserCode, GeneratedCode("PresentationBuildTasks", "4.0.0.0")]
+        public void InitializeComponent()
+        {
+            if (!this._contentLoaded)
+            {
+                this._contentLoaded = true;
+                Uri resourceLocator = new Uri("/SpeedBall;component/widget/wcefwin.xaml", UriKind.Relative);
+                Application.LoadComponent(this, resourceLocator);
+            }
+        }
+
+        [EditorBrowsable(EditorBrowsableState.Never), GeneratedCode("PresentationBuildTasks", "4.0.0.0"), DebuggerNonUserCode]
+        void IComponentConnector.Connect(int connectionId, object target)
+        {
+            switch (connectionId)
+            {
+                case 1:
+                    ((WCefWin) target).Loaded += new RoutedEventHandler(this.Window_Loaded);
+                    ((WCefWin) target).SizeChanged += new SizeChangedEventHandler(this.Window_SizeChanged);
+                    return;
+
+                case 2:
+                    this.button = (System.Windows.Controls.Button) target;
+                    this.button.Click += new RoutedEventHandler(this.button_Click);
+                    return;
+
+                case 3:
+                    this.button1 = (System.Windows.Controls.Button) target;
+                    this.button1.Click += new RoutedEventHandler(this.button1_Click);
+                    return;
+
+                case 4:
+                    this.button2 = (System.Windows.Controls.Button) target;
+                    this.button2.Click += new RoutedEventHandler(this.button2_Click);
+                    return;
+
+                case 5:
+                    this.btnclose = (System.Windows.Controls.Button) target;
+                    this.btnclose.Click += new RoutedEventHandler(this.btnclose_Click);
+                    return;
+            }
+            this._contentLoaded = true;
+        }
+
+        public int nBrowserId { get; set; }
+
+        private void Window_Loaded(object sender, RoutedEventArgs e)
+        {
+            Window window = Window.GetWindow(this);
+            IntPtr handle = new System.Windows.Interop.WindowInteropHelper(window).Handle;
+            string loadUrl = "https://www.bilibili.com/";
+            // The browser sits 20 below the top and is 50 shorter than the window; for a 400x300
+            // window the params hold width 400 and height 250.
+            string windowparam = string.Format("{{\"x\":0, \"y\" : 20, \"width\" : {0}, \"height\" : {1}, \"style\" : 1442840576}}", (int) window.Width, ((int) window.Height) - 50);
+            // The flag is appended to the host command line so CEF runs its own message loop.
+            string cef_cmd = Environment.CommandLine + "  --multi_threaded_message_loop";
+            // Init, callback registration and browser creation must run in this order on one
+            // thread, which then blocks in the message loop.
+            Thread thread = new Thread(delegate () {
+                CelWrap.cef_wraper_init(cef_cmd, "");
+                static_callback = new CelWrap.delegate_fp_cef_wraper_callback(WCefWin.cef_callback);
+                CelWrap.cef_wraper_set_callback(static_callback);
+                this.nBrowserId = CelWrap.cef_wraper_create_browser(loadUrl, handle, windowparam);
+                CelWrap.cef_wraper_run_messageloop();
+            });
+            // STA is set before Start, since the apartment cannot be changed once the thread runs.
+            thread.SetApartmentState(ApartmentState.STA);
+            thread.Start();
+        }
+
+        private void Window_SizeChanged(object sender, SizeChangedEventArgs e)
+        {
+            System.Windows.Point point = base.PointToScreen(new System.Windows.Point(base.Width, base.Height));
+            // Resizes the native browser window to the window's bottom-right corner in screen
+            // coordinates.
+            WindowsHelper.SetWindowPos(new IntPtr(this.nBrowserId), IntPtr.Zero, 0, 0, (int) point.X, (int) point.Y, 0x42);
+        }
+    }
+}
