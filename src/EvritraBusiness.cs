@@ -16,18 +16,22 @@ using Evritra.BigData;
 
 using System.Security.AccessControl;
 using System.Security.Principal;
-using SpeedBall.Utils;
-using SpeedBall.Models;
-using SpeedBall.Functions;
 using System.Windows.Media;
 using SpeedBall.Common;
-using SpeedBall.Chameleon;
 
 /// 业务相关逻辑代码
 namespace SpeedBall
 {
     public class EvritraBusiness
     {
+        /// <summary>Values of the native GetXiangxiuPolicy; 0 (a failure) is none of them.</summary>
+        public enum XiangxiuPolicyEnum
+        {
+            Allclose = 1,
+            Allopen,
+            NewMethod
+        }
+
         [DllImport("kernel32", EntryPoint = "GetPrivateProfileString")]
         private static extern int GetPrivateProfileString(string section, string key, string def, StringBuilder retVal, int size, string filePath);
 

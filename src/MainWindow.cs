@@ -381,7 +381,7 @@ namespace SpeedBall
 			// composition.
 			InputMethod.Current.ImeState = InputMethodState.Off;
 			InputMethod.Current.ImeConversionMode = ImeConversionModeValues.NoConversion;
-			System.Windows.Input.InputLanguage currentInputLanguage = InputLanguageManager.Current.CurrentInputLanguage;
+			System.Globalization.CultureInfo currentInputLanguage = InputLanguageManager.Current.CurrentInputLanguage;
 			InputMethod.SetIsInputMethodEnabled(this, false);
 			this.TryShowMentorWindow();
 			Action action = new Action(this.Load_Event_UI_Base);

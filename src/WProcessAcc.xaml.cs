@@ -15,7 +15,6 @@ using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using Evritra.BigData;
 using SpeedBall.Model;
-using Common.LogManagement;
 using System.Windows.Documents;
 
 

@@ -1,7 +1,5 @@
-using DReader.Entity;
 using DReader.Util;
 using Evritra.BigData;
-using mshtml;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using System;

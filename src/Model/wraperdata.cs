@@ -1,17 +1,12 @@
 using System.ComponentModel;
-using SpeedBall.Xml;
-using SpeedBall.Broser;
 using Microsoft.Win32;
 using System.Windows;
 using System.Management;
 using System.Windows.Media.Animation;
 using System.Windows.Controls.Primitives;
 using System.Windows.Controls;
-using SpeedBall.Broser.Skin;
 using System;
 using System.Diagnostics;
-using NewNetMonitor.Common;
-using SpeedBall.NetMonitor;
 
 namespace SpeedBall.Model
 {
@@ -103,7 +98,7 @@ namespace SpeedBall.Model
                }
 
                //计算速度
-               if (AppContext.GetInstance().BollMode == BollMode.small)
+               if (AppContext.GetInstance().BollMode == EmBallMode.Normal)
                {
                   //if can use pdh interface ,not use this logic 
                    if (AppManager.GetInstance().UseOldNetSpeedInterface)

@@ -2,6 +2,7 @@ namespace SpeedBall.Widget
 {
     using Evritra.BigData;
     using System;
+    using AppContext = SpeedBall.AppContext;
     using System.CodeDom.Compiler;
     using System.ComponentModel;
     using System.Diagnostics;

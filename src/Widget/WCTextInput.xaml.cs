@@ -1,6 +1,5 @@
 using SpeedBall.SearchEngine;
 using SpeedBall.Common;
-using SpeedBall.SpeedForm;
 using System;
 using System.Linq;
 using System.Collections.Generic;
@@ -352,7 +351,7 @@ namespace SpeedBall.Widget
         {
             if (e.Key == Key.Return)
             {
-                if (WTextSearchView.GetInstance().CurrentState == GenBe.QuickMark.MycraftReplyCommand.StoreSceneState.None)
+                if (WTextSearchView.GetInstance().CurrentState == EmUIState.Null)
                 {
                     return;
                 }
@@ -687,7 +686,7 @@ namespace SpeedBall.Widget
         {
             if (this.txtInput.Text == "")
             {
-                string tmp = SpeedBall.Common.HotWords.GetInstance().GetAHotWord();
+                string tmp = SpeedBall.HotWords.GetInstance().GetAHotWord();
                 hotword = tmp;
                 if (tmp == "")
                 {

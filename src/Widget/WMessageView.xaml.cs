@@ -11,7 +11,6 @@ using System.Windows.Media.Animation;
 using System.Windows.Media.Imaging;
 using System.Windows.Shapes;
 using System.Windows.Threading;
-using static SpeedBall.Widget.WSpeedView;
 
 namespace SpeedBall.Widget
 {

@@ -1,7 +1,7 @@
 using System; using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Threading;
-using Common; using Evritra.BigData; using SpeedBall.Common; using SpeedBall.ViewModel;
+using Evritra.BigData; using SpeedBall.Common; using SpeedBall.ViewModel;
 
 namespace SpeedBall.Widget {
 /// <summary>WReminder.xaml 的交互逻辑</summary>

@@ -9,7 +9,6 @@ using System.Windows.Media.Animation;
 using Newtonsoft.Json.Linq;
 using Evritra.BigData;
 using SpeedBall.Controls;
-using SpeedBall.Properties;
 using SpeedBall.Common;
 using System.Diagnostics;
 

@@ -1,11 +1,6 @@
 using System;
 using System.Windows;
 using System.Windows.Controls;
-using DiagnosticsModelInterface.Entities;
-using SpeedBall.Utility;
-using SpeedBall.BusinessService;
-using SpeedBall.Utility.Manager;
-using SpeedBall.Utility.Models;
 using System.Windows.Controls.Primitives;
 using Evritra.BigData;
 

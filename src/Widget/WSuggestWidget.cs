@@ -1,12 +1,5 @@
 using System.Windows;
 using System.Windows.Controls;
-using DiagnosticsModelInterface.Entities.SafeCenter;
-using DiagnosticsModelInterface.Entities;
-using SpeedBall.BusinessService;
-using SpeedBall.MainLogic;
-using SpeedBall.Utility;
-using SpeedBall.Utility.Models;
-using SpeedBall.Utility.Manager;
 using System.Windows.Media.Animation;
 using Evritra.BigData;
 
