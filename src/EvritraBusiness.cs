@@ -1515,25 +1515,7 @@ namespace SpeedBall
             // The list is cleared first, so a parse failure or missing "pop" data leaves no
             // buttons at all rather than stale ones.
             ctx.PopButtons.Clear();
-            string json = String.Empty;
-            json = CommonHelper.GetConfig("SpeedBall");
-
-            // When the configuration service returns nothing, the embedded "SpeedBall.config.js"
-            // resource is used; if that is also missing, json stays empty and no buttons are
-            // loaded.
-            if (String.IsNullOrEmpty(json))
-            {   //无法获取配置
-                //读取本地资源
-                var assm = Assembly.GetExecutingAssembly();
-                LogHelper.WriteLog("no cfg.dll config ,then read assm");
-                Stream resStream = assm.GetManifestResourceStream("SpeedBall.config.js");
-                if (resStream != null)
-                {
-                    StreamReader sr = new StreamReader(resStream);
-                    json = sr.ReadToEnd();
-                    sr.Close();
-                }
-            }
+            string json = ConfigFacade.ReadConfig();
             var type = ctx.MachineType;
             if (json.Length > 0)
             {

@@ -41,9 +41,8 @@ namespace SpeedBall.SearchView
         {
             this.InitializeComponent();
 
-            // ConfigFacade.MSG_DISPLAY_TIMEOUT is taken as milliseconds and replaces the 10 second
-            // default.
-            timeInterval = TimeSpan.FromMilliseconds(ConfigFacade.MSG_DISPLAY_TIMEOUT);
+            // ConfigFacade.MSG_DISPLAY_TIMEOUT is in minutes and replaces the 10 second default.
+            timeInterval = TimeSpan.FromMinutes(ConfigFacade.MSG_DISPLAY_TIMEOUT);
             timer_CloseWindow.Interval = timeInterval;
             timer_CloseWindow.Tick += Timer_CloseWindow_Tick;
         }
