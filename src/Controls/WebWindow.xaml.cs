@@ -225,12 +225,12 @@ namespace SpeedBall.Controls
             }
 
             Guid serviceGuid = WebWindow.SID_SWebBrowserApp;
-            Guid iid = typeof(SHDocVw.IWebBrowser2).GUID;
+            Guid iid = new Guid("D30C1661-CDAF-11D0-8A3E-00C04FC9E26E"); // IWebBrowser2, reached late-bound
             object value = zoomValue;
-            SHDocVw.IWebBrowser2 webBrower = (SHDocVw.IWebBrowser2)serviceProvider.QueryService(ref serviceGuid, ref iid);
+            dynamic webBrower = serviceProvider.QueryService(ref serviceGuid, ref iid);
             // 缩放
-            SHDocVw.OLECMDID cmdID = SHDocVw.OLECMDID.OLECMDID_OPTICAL_ZOOM; // Use 63 for Zoom
-            SHDocVw.OLECMDEXECOPT cmdExecOpt = SHDocVw.OLECMDEXECOPT.OLECMDEXECOPT_DONTPROMPTUSER;
+            int cmdID = 63; // OLECMDID_OPTICAL_ZOOM
+            int cmdExecOpt = 2; // OLECMDEXECOPT_DONTPROMPTUSER
             Object pIn = IntPtr.Zero;
             webBrower.ExecWB(cmdID, cmdExecOpt, ref value, ref pIn);
 

@@ -22,6 +22,22 @@ namespace SpeedBall.Tests
         }
 
         [Fact]
+        public void TheSuiteConfigurationServiceComesFirst()
+        {
+            using (var stub = new StubDirectory())
+            {
+                stub.Write("config/SpeedBall.json", "{\"url_baidu_suggestion\":\"http://127.0.0.1:1/su?wd=$1\",\"display_percent\":70,\"pop\":[]}");
+                var config = new ConfigFacade();
+                config.Initialize();
+
+                Assert.Equal("http://127.0.0.1:1/su?wd=$1", config.BaiduSuggestionUrl);
+                Assert.Equal(70, config.display_percent);
+                Assert.Null(config.GetMenuBigItem());
+                Assert.Empty(config.GetUnionSearchUrlList());
+            }
+        }
+
+        [Fact]
         public void DelegateCommandRunsItsActionWithTheParameter()
         {
             object seen = null;
