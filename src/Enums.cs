@@ -41,8 +41,11 @@ namespace SpeedBall
         Cloud
     }
 
+    /// <summary>Light for the pale skins (Normal, Cloud), Dark for the others.</summary>
     public enum EmLightStyle
     {
+        Light,
+        Dark
     }
 
     /// <summary>

@@ -422,9 +422,10 @@ namespace SpeedBall.SearchEngine
         {
             if (File.Exists(LinkPath))
             {
-                var shortcut = new IWshRuntimeLibrary.WshShell().CreateShortcut(LinkPath) as IWshRuntimeLibrary.IWshShortcut;
+                // WScript.Shell, reached late-bound: its CreateShortcut reads the .lnk file.
+                dynamic shortcut = ((dynamic)Activator.CreateInstance(Type.GetTypeFromProgID("WScript.Shell"))).CreateShortcut(LinkPath);
                 if (shortcut != null)
-                    return shortcut.TargetPath;
+                    return (string)shortcut.TargetPath;
             }
             return null;
         }

@@ -22,15 +22,8 @@ namespace SpeedBall.Widget
     /// chosen by UI pattern and layout size, and every exit path logs an analytics event before
     /// closing.
     /// </summary>
-    public class MentorWindows : MsgWindow, IComponentConnector
+    public partial class MentorWindows : MsgWindow
     {
-        internal MentorWindows mentorWindow;
-        internal Grid suspendBig;
-        internal Grid suspendSmall;
-        internal Grid widgetBig;
-        internal Grid widgetSmall;
-        private bool _contentLoaded;
-
         public MentorWindows()
         {
             this.InitializeComponent();
@@ -73,97 +66,6 @@ namespace SpeedBall.Widget
         {
             BigDataMethod.clickEvent("S0055", null, null, null, null, null, null);
             base.AnimatClose();
-        }
-
-        [DebuggerNonUserCode, GeneratedCode("PresentationBuildTasks", "4.0.0.0")]
-        public void InitializeComponent()
-        {
-            if (!this._contentLoaded)
-            {
-                this._contentLoaded = true;
-                Uri resourceLocator = new Uri("/SpeedBall;component/widget/mentorwindows.xaml", UriKind.Relative);
-                Application.LoadComponent(this, resourceLocator);
-            }
-        }
-
-        [EditorBrowsable(EditorBrowsableState.Never), GeneratedCode("PresentationBuildTasks", "4.0.0.0"), DebuggerNonUserCode]
-        void IComponentConnector.Connect(int connectionId, object target)
-        {
-            // Ids 3/6 and 4/7 share handlers because the big and small floating-ball panels offer
-            // the same buttons; 9/13, 10/14 and 11/15 pair the widget panels the same way.
-            switch (connectionId)
-            {
-                case 1:
-                    this.mentorWindow = (MentorWindows) target;
-                    break;
-
-                case 2:
-                    this.suspendBig = (Grid) target;
-                    break;
-
-                case 3:
-                    ((System.Windows.Controls.Button) target).Click += new RoutedEventHandler(this.btnIKnow_Click);
-                    break;
-
-                case 4:
-                    ((System.Windows.Controls.Button) target).Click += new RoutedEventHandler(this.btnSwitch_Click);
-                    break;
-
-                case 5:
-                    this.suspendSmall = (Grid) target;
-                    break;
-
-                case 6:
-                    ((System.Windows.Controls.Button) target).Click += new RoutedEventHandler(this.btnIKnow_Click);
-                    break;
-
-                case 7:
-                    ((System.Windows.Controls.Button) target).Click += new RoutedEventHandler(this.btnSwitch_Click);
-                    break;
-
-                case 8:
-                    this.widgetBig = (Grid) target;
-                    break;
-
-                case 9:
-                    ((System.Windows.Controls.Button) target).Click += new RoutedEventHandler(this.btnWidgetClose_Click);
-                    break;
-
-                case 10:
-                    ((System.Windows.Controls.Button) target).Click += new RoutedEventHandler(this.btnWidOk_Click);
-                    break;
-
-                case 11:
-                    ((System.Windows.Controls.Button) target).Click += new RoutedEventHandler(this.btnSwitchToSus_Click);
-                    break;
-
-                case 12:
-                    this.widgetSmall = (Grid) target;
-                    break;
-
-                case 13:
-                    ((System.Windows.Controls.Button) target).Click += new RoutedEventHandler(this.btnWidgetClose_Click);
-                    break;
-
-                case 14:
-                    ((System.Windows.Controls.Button) target).Click += new RoutedEventHandler(this.btnWidOk_Click);
-                    break;
-
-                case 15:
-                    ((System.Windows.Controls.Button) target).Click += new RoutedEventHandler(this.btnSwitchToSus_Click);
-                    break;
-
-                default:
-                    // Any unknown id marks content as loaded rather than throwing.
-                    this._contentLoaded = true;
-                    break;
-            }
-        }
-
-        [DebuggerNonUserCode, GeneratedCode("PresentationBuildTasks", "4.0.0.0")]
-        internal Delegate _CreateDelegate(System.Type delegateType, string handler)
-        {
-            return Delegate.CreateDelegate(delegateType, this, handler);
         }
 
         private void mentorWindow_Unloaded(object sender, RoutedEventArgs e)

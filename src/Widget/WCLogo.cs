@@ -15,39 +15,12 @@ namespace SpeedBall.Widget
     /// <summary>
     /// Control showing a logo with the title text in txtTitle.
     /// </summary>
-    public class WCLogo : UserControl, IComponentConnector
+    public partial class WCLogo : UserControl
     {
-        internal TextBlock txtTitle;
-        private bool _contentLoaded;
-
         public WCLogo()
         {
             this.InitializeComponent();
         }
-
-        [DebuggerNonUserCode, GeneratedCode("PresentationBuildTasks", "4.0.0.0")]
-        public void InitializeComponent()
-        {
-            if (!this._contentLoaded)
-            {
-                this._contentLoaded = true;
-                Uri resourceLocator = new Uri("/SpeedBall;component/widget/wclogo.xaml", UriKind.Relative);
-                Application.LoadComponent(this, resourceLocator);
-            }
-        }
-
-        [EditorBrowsable(EditorBrowsableState.Never), DebuggerNonUserCode, GeneratedCode("PresentationBuildTasks", "4.0.0.0")]
-        void IComponentConnector.Connect(int connectionId, object target)
-        {
-            // Only id 1 maps to an element; any other id just marks content as loaded.
-            if (connectionId == 1)
-            {
-                this.txtTitle = (TextBlock) target;
-            }
-            else
-            {
-                this._contentLoaded = true;
-            }
-        }
     }
 }
+

@@ -20,18 +20,13 @@ namespace SpeedBall.Widget
     /// <summary>
     /// Test window that hosts a native CEF browser through CelWrap on a separate STA thread.
     /// </summary>
-    public class WCefWin : System.Windows.Window, IComponentConnector
+    public partial class WCefWin : System.Windows.Window
     {
         /// <summary>
         /// Kept in a static field so the delegate handed to native code is not garbage-collected
         /// while the browser can still call it.
         /// </summary>
         public static CelWrap.delegate_fp_cef_wraper_callback static_callback;
-        internal System.Windows.Controls.Button button;
-        internal System.Windows.Controls.Button button1;
-        internal System.Windows.Controls.Button button2;
-        internal System.Windows.Controls.Button btnclose;
-        private bool _contentLoaded;
 
         public WCefWin()
         {
@@ -93,50 +88,6 @@ namespace SpeedBall.Widget
         public IntPtr GetWndHandle()
         {
             return new System.Windows.Interop.WindowInteropHelper(this).Handle;
-        }
-
-        [DebuggerNonUserCode, GeneratedCode("PresentationBuildTasks", "4.0.0.0")]
-        public void InitializeComponent()
-        {
-            if (!this._contentLoaded)
-            {
-                this._contentLoaded = true;
-                Uri resourceLocator = new Uri("/SpeedBall;component/widget/wcefwin.xaml", UriKind.Relative);
-                Application.LoadComponent(this, resourceLocator);
-            }
-        }
-
-        [EditorBrowsable(EditorBrowsableState.Never), GeneratedCode("PresentationBuildTasks", "4.0.0.0"), DebuggerNonUserCode]
-        void IComponentConnector.Connect(int connectionId, object target)
-        {
-            switch (connectionId)
-            {
-                case 1:
-                    ((WCefWin) target).Loaded += new RoutedEventHandler(this.Window_Loaded);
-                    ((WCefWin) target).SizeChanged += new SizeChangedEventHandler(this.Window_SizeChanged);
-                    return;
-
-                case 2:
-                    this.button = (System.Windows.Controls.Button) target;
-                    this.button.Click += new RoutedEventHandler(this.button_Click);
-                    return;
-
-                case 3:
-                    this.button1 = (System.Windows.Controls.Button) target;
-                    this.button1.Click += new RoutedEventHandler(this.button1_Click);
-                    return;
-
-                case 4:
-                    this.button2 = (System.Windows.Controls.Button) target;
-                    this.button2.Click += new RoutedEventHandler(this.button2_Click);
-                    return;
-
-                case 5:
-                    this.btnclose = (System.Windows.Controls.Button) target;
-                    this.btnclose.Click += new RoutedEventHandler(this.btnclose_Click);
-                    return;
-            }
-            this._contentLoaded = true;
         }
 
         public int nBrowserId { get; set; }

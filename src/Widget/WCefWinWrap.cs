@@ -11,9 +11,8 @@ namespace SpeedBall.Widget
     /// <summary>
     /// Singleton window parented to the search view that hosts the shared CefWindow browser.
     /// </summary>
-    public class WCefWinWrap : System.Windows.Window, IComponentConnector
+    public partial class WCefWinWrap : System.Windows.Window
     {
-        private bool _contentLoaded;
         private static WCefWinWrap instance;
 
         private WCefWinWrap()
@@ -36,33 +35,6 @@ namespace SpeedBall.Widget
         internal void HostCef()
         {
             base.Show();
-        }
-
-        [DebuggerNonUserCode, GeneratedCode("PresentationBuildTasks", "4.0.0.0")]
-        public void InitializeComponent()
-        {
-            if (!this._contentLoaded)
-            {
-                this._contentLoaded = true;
-                Uri resourceLocator = new Uri("/SpeedBall;component/widget/wcefwinwrap.xaml", UriKind.Relative);
-                Application.LoadComponent(this, resourceLocator);
-            }
-        }
-
-        [EditorBrowsable(EditorBrowsableState.Never), GeneratedCode("PresentationBuildTasks", "4.0.0.0"), DebuggerNonUserCode]
-        void IComponentConnector.Connect(int connectionId, object target)
-        {
-            switch (connectionId)
-            {
-                case 1:
-                    ((Window) target).Loaded += new RoutedEventHandler(this.Window_Loaded);
-                    ((Window) target).SizeChanged += new SizeChangedEventHandler(this.Window_SizeChanged);
-                    break;
-
-                default:
-                    this._contentLoaded = true;
-                    break;
-            }
         }
 
         protected override void OnActivated(EventArgs e)
