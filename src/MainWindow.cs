@@ -256,6 +256,8 @@ namespace SpeedBall
 			base.OnSourceInitialized(e);
 			WndHelper.SetExPopupStyle(this);
 			DisableAltF4(this);
+			// The handle exists from here on; HotKeyManger takes it when first asked for.
+			HotKeyManger.GetInstance().RegistShortCutKey(KeyModifiers.Control | KeyModifiers.Alt, System.Windows.Forms.Keys.S);
 		}
 
 		private void Window_Loaded(object sender, RoutedEventArgs e)
@@ -268,7 +270,7 @@ namespace SpeedBall
 				WndHelper.InsertToDesktop(this);
 			}
 			WindowsHelper.ChangeWindowMessageFilter(18257u, 1u);
-			WindowsHelper.ChangeWindowMessageFilter(18257u, 1u);
+			WindowsHelper.ChangeWindowMessageFilter(18258u, 1u);
 			LogHelper.WriteLog("start win load");
 			this.innert_state = AppContext.GetInstance().InnerState;
 			this.current_skin = EmSkin.Normal;
@@ -679,6 +681,11 @@ namespace SpeedBall
 									{
 										HotKeyManger.GetInstance().ShortCutKeyPressed();
 									}
+								}
+								// The suite's top-speed switch changed.
+								else if (msg == MessageHelper.WM_WURAO)
+								{
+									System.Windows.Application.Current.Dispatcher.BeginInvoke(MainWindow.DelegateOnPCMChanged);
 								}
 							}
 						}
