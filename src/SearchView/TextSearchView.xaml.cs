@@ -1081,6 +1081,10 @@ namespace SpeedBall.SearchView
 				}
 			}
 
+			// The insert point may be the last CMS row; the header sits above the CMS rows.
+			while ( ( ( this.listResult.Items[headindex] as ListBoxItem ).Content as SearchItem ).Category != head_cate ) {
+				--headindex;
+			}
 			if ( this.WEB_RESULT_COUNT + this.CMS_RESULT_COUNT == 0 ) {
 				this.listResult.Items.RemoveAt(headindex);
 			} else {
@@ -1749,7 +1753,7 @@ namespace SpeedBall.SearchView
                 else
                 {
                     BigDataMethod.clickEvent(BigDataEvritraWelcomePageEvent.快捷标签, "content", item.Title);
-                    EvritraBusiness.RunCommand("", item.Command);
+                    EvritraBusiness.RunCommand(item.Command, item.Param);
 				}
             }
 			catch(Exception ex)

@@ -419,10 +419,15 @@ namespace SpeedBall.Widget {
                 }
             }
 
+            // The insert point may be the last CMS row; the header sits above the CMS rows.
+            int headIndex = insertIndex;
+            while (((this.listResult.Items[headIndex] as ListBoxItem).Content as SearchItem).Category != headCategory) {
+                headIndex--;
+            }
             if (WEB_RESULT_COUNT + CMS_RESULT_COUNT == 0) {
-                this.listResult.Items.RemoveAt(insertIndex);
+                this.listResult.Items.RemoveAt(headIndex);
             } else {
-                SearchItem siHead = (this.listResult.Items[insertIndex] as ListBoxItem).Content as SearchItem;
+                SearchItem siHead = (this.listResult.Items[headIndex] as ListBoxItem).Content as SearchItem;
                 if (cate != "web")
                 {
                     siHead.Title = List_GetHeadName(cate) + " (" + num.ToString() + ")";
@@ -721,7 +726,45 @@ namespace SpeedBall.Widget {
         private void listResult_SelectionChanged(object sender, SelectionChangedEventArgs e) {
         }
 
+        /// <summary>
+        /// The arrows are handled by the input box, so focus goes back there.
+        /// </summary>
         private void listResult_KeyDown(object sender, KeyEventArgs e) {
+            if (e.Key == Key.Up || e.Key == Key.Down) {
+                WTextSearchView.GetInstance().ucTextInput.Focus();
+            }
+        }
+
+        /// <summary>
+        /// Moves the selection down (or up) to the next visible row that is not a header; when
+        /// there is none, the selection stays. Moving up stops at row 1, since row 0 is a header.
+        /// </summary>
+        internal void MoveNext(bool next) {
+            int step = next ? 1 : -1;
+            int selectedIndex = next ? Math.Min(listResult.Items.Count - 1, listResult.SelectedIndex + 1) : Math.Max(1, listResult.SelectedIndex - 1);
+            for (; selectedIndex >= 0 && selectedIndex < listResult.Items.Count; selectedIndex += step) {
+                ListBoxItem listBoxItem = (ListBoxItem)listResult.Items[selectedIndex];
+                if (listBoxItem.Visibility != Visibility.Collapsed && !IsHeaderItem(listBoxItem)) {
+                    break;
+                }
+            }
+            if (0 <= selectedIndex && selectedIndex < listResult.Items.Count) {
+                listResult.SelectedIndex = selectedIndex;
+                listResult.ScrollIntoView(listResult.SelectedItem);
+            }
+        }
+
+        /// <summary>
+        /// Runs the selected row; false when no row, or a header, is selected.
+        /// </summary>
+        internal bool RunSelected() {
+            SearchItem si = listResult.SelectedIndex == -1 ? null : GetSearchItem((ListBoxItem)listResult.SelectedItem);
+            if (si == null || IsHeaderItem(si)) {
+                return false;
+            }
+            ReportBigData_S0063(si);
+            RunSearchItem(si);
+            return true;
         }
         #endregion
     }

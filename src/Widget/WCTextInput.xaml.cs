@@ -365,9 +365,17 @@ namespace SpeedBall.Widget
                 int current = e.Timestamp;
                 if (current - lastTimeStamp > timeValue)
                 {
-                    EnterPressed();
+                    WTextSearchView.GetInstance().SearchContentKeyEnter(this.txtInput.Text);
                     lastTimeStamp = current;
                 }
+            }
+            else if (e.Key == Key.Down)
+            {
+                WTextSearchView.GetInstance().SearchContentMoveNext(true);
+            }
+            else if (e.Key == Key.Up)
+            {
+                WTextSearchView.GetInstance().SearchContentMoveNext(false);
             }
         }
 
@@ -377,7 +385,7 @@ namespace SpeedBall.Widget
         /// in which case the empty text is searched. In widget mode, each search picks a new hot
         /// word and restarts the view timer.
         /// </summary>
-        private void EnterPressed()
+        internal void EnterPressed()
         {
             if (this.txtInput.Text == "")
             {

@@ -1061,14 +1061,20 @@ namespace SpeedBall.Widget
             }
         }
 
+        /// <summary>
+        /// Enter runs the selected result; with none selected it searches the web for the text.
+        /// </summary>
         public void SearchContentKeyEnter(string text)
         {
-
+            if (!ucSearchList.RunSelected())
+            {
+                ucTextInput.EnterPressed();
+            }
         }
 
         internal void SearchContentMoveNext(bool next)
         {
-
+            ucSearchList.MoveNext(next);
         }
         /// <summary>
         /// Focus goes back to the window saved by MakeInputForce, if any.
