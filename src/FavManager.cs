@@ -160,7 +160,7 @@ namespace SpeedBall
         {
             // Removes from the end so the indexes still to visit do not shift. A count of zero or
             // less empties the list.
-            for (int i = ls.Count - 1; i >= count; i--)
+            for (int i = ls.Count - 1; i >= Math.Max(count, 0); i--)
             {
                 ls.RemoveAt(i);
             }
@@ -525,6 +525,7 @@ namespace SpeedBall
             {
                 indirectory = Environment.GetEnvironmentVariable("LocalAppdata");
                 indirectory += "\\evritra\\devicecenter\\DisplayIcons\\";
+                Directory.CreateDirectory(indirectory);
             }
             string purlUrl = getPurlUrl(url);
             return indirectory + purlUrl + ".ico";

@@ -72,6 +72,7 @@ namespace SpeedBall.Common
                 // Resolved once and kept for the life of the process.
                 appIconPath = System.Environment.GetEnvironmentVariable("LocalAppdata");
                 appIconPath += "\\evritra\\devicecenter\\DisplayIcons\\";
+                Directory.CreateDirectory(appIconPath);
             }
             string tmp = System.IO.Path.GetExtension(fullpath);
             string iconPath = appIconPath + tmp + ".png";
@@ -94,8 +95,7 @@ namespace SpeedBall.Common
         }
         public static void SaveClipboardImageToFile(BitmapSource image, string filePath)
         {
-            // FileMode.Create overwrites an existing file and throws if the DisplayIcons folder is
-            // missing. GetFileIconFromSys catches that.
+            // FileMode.Create overwrites an existing file; GetFileIconFromSys has made the folder.
             using (FileStream fileStream = new FileStream(filePath, FileMode.Create))
             {
                 PngBitmapEncoder encoder = new PngBitmapEncoder();

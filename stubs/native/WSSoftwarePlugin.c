@@ -61,6 +61,33 @@ int QueryNtfs(const char *table, const char *text, TFileInfo *out, int *cc) { re
 /* The installed apps are the files of the "apps" table. */
 int GetInstallApps(TFileInfo *out, int *cc) { return query("apps", NULL, out, cc); }
 
+/* The installed software as the JSON array [{"name","installPath","iconPath"}] of the "apps"
+ * table's files; CIP_APPMGR_ERROR_BUFFER_TOO_SMALL (1) with *len set to the size needed. */
+int GetInstallSoftwareInfo(wchar16 *buf, int *len)
+{
+    TFileInfo files[256];
+    int cc = 256;
+    query("apps", NULL, files, &cc);
+    size_t cap = 64 + (size_t)cc * 1700, used = 0;
+    char *json = malloc(cap), item[1700], desc[800], path[800];
+    used += snprintf(json + used, cap - used, "[");
+    for (int i = 0; i < cc; i++) {
+        utf16_to_8(files[i].fdesc, desc, sizeof desc);
+        utf16_to_8(files[i].fpath, path, sizeof path);
+        snprintf(item, sizeof item, "%s{\"name\":\"%s\",\"installPath\":\"%s\",\"iconPath\":\"\"}", i ? "," : "", desc, path);
+        used += snprintf(json + used, cap - used, "%s", item);
+    }
+    used += snprintf(json + used, cap - used, "]");
+    if ((int)used + 1 > *len) {
+        *len = (int)used + 1;
+        free(json);
+        return 1;
+    }
+    utf8_to_16(json, buf, *len);
+    free(json);
+    return 0;
+}
+
 /* No keyword expansions are configured. */
 int QueryKeyword(void *out, int *cc)
 {

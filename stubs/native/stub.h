@@ -23,6 +23,19 @@ static inline int utf8_to_16(const char *src, wchar16 *dst, int cap)
     return n;
 }
 
+/* Converts UTF-16 text into UTF-8. */
+static inline void utf16_to_8(const wchar16 *src, char *dst, int cap)
+{
+    int n = 0;
+    for (; *src && n < cap - 4; src++) {
+        unsigned int c = *src;
+        if (c < 0x80) dst[n++] = (char)c;
+        else if (c < 0x800) { dst[n++] = (char)(0xC0 | (c >> 6)); dst[n++] = (char)(0x80 | (c & 0x3F)); }
+        else { dst[n++] = (char)(0xE0 | (c >> 12)); dst[n++] = (char)(0x80 | ((c >> 6) & 0x3F)); dst[n++] = (char)(0x80 | (c & 0x3F)); }
+    }
+    dst[n] = 0;
+}
+
 /* The path of name under the stand-in folder; empty when SPEEDBALL_STUB_DIR is not set. */
 static inline int stub_path(const char *name, char *out, int cap)
 {
