@@ -14,6 +14,10 @@ namespace SpeedBall
             killedProcesses = new List<KilledProcessModel>();
         }
 
-        public List<KilledProcessModel> KilledProcesses { get; set; }
+        public List<KilledProcessModel> KilledProcesses
+        {
+            get { return killedProcesses; }
+            set { killedProcesses = value; }
+        }
     }
 }

@@ -357,11 +357,11 @@ namespace SpeedBall
 			else
 			{
 				string txt = string.Empty;
+				appContext.UIPattern = (appContext.IsWidgetDefaultMode ? EmUIPattern.Widget : EmUIPattern.Ball);
 				if (EvritraBusiness.TryGetLocalConfig("firstwidget", ref txt) && txt == "1")
 				{
 					appContext.UIPattern = EmUIPattern.Widget;
 				}
-				appContext.UIPattern = (appContext.IsWidgetDefaultMode ? EmUIPattern.Widget : EmUIPattern.Ball);
 			}
 			BigDataMethod.SetSoftwareEvent_SkinShow();
 			// SwitchView stores the mode in AppContext too, so this re-applies the restored mode
@@ -1850,10 +1850,10 @@ namespace SpeedBall
 				this.SwitchCurrentMsgInfo(EmMsgInfo.Normal);
 			}
 			Console.WriteLine("{0:ssfff}  _MouseLeftButtonDown " + e.ClickCount.ToString(), DateTime.Now);
-			// A new press cancels any pending single-click timer and resets the click count to
-			// one.
+			// A new press cancels any pending single-click timer; the second press of a double
+			// click sets the count to two, a first press to one.
 			this.dbClickTimer.Stop();
-			this.dbClickTimer.Tag = 1;
+			this.dbClickTimer.Tag = (e.ClickCount >= 2) ? 2 : 1;
 			if (e.ClickCount == 3)
 			{
 				Console.WriteLine("**{0:ssfff}  _MouseLeftButtonDown " + e.ClickCount.ToString(), DateTime.Now);

@@ -31,7 +31,8 @@ namespace SpeedBall.ViewModel
             double temp = 0;
             foreach (ProcessModel item in _ProcessList)
             {
-                temp += System.Convert.ToDouble(item.Size);
+                // Sizes are shown in MB or, below 0.01 MB, in KB; the sum is in MB.
+                temp += System.Convert.ToDouble(item.Size) / (item.SizeUnit == "KB" ? 1024 : 1);
             }
             return temp;
         }

@@ -145,7 +145,7 @@ namespace SpeedBall.Widget
 
         public void SetInformation(string msg)
         {
-
+            txtInfo.Text = msg;
         }
 
         public void ShowMessage()
@@ -225,6 +225,9 @@ namespace SpeedBall.Widget
         private void WMessageView_OnCleanComplate(EmAccelerater acc, ulong obj)
         {
             LogHelper.WriteLog("Messagebox 加速完成");
+            // Only a clean started from this panel shows its result here.
+            if (acc != EmAccelerater.MessageView)
+                return;
             //计算释放出的内存
             string memValue = CalcMemoryValue(obj);
             // Hold the rocket animation for one second before switching to the result view, so a

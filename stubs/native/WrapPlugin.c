@@ -62,7 +62,9 @@ int GetNetworkSpeed(int64_t *up, int64_t *down)
     static struct timespec last;
     long long rx = 0, tx = 0;
     char *text = read_text("/proc/net/dev");
-    char *line = text ? strchr(strchr(text, '\n') + 1, '\n') : NULL;
+    /* Two header lines, then one line an interface. */
+    char *line = text ? strchr(text, '\n') : NULL;
+    line = line ? strchr(line + 1, '\n') : NULL;
     while (line && *++line) {
         char *colon = strchr(line, ':');
         if (!colon) break;

@@ -45,17 +45,19 @@ static inline int stub_path(const char *name, char *out, int cap)
     return 1;
 }
 
-/* Reads a whole file as text; the caller frees it. NULL when it cannot be read. */
+/* Reads a whole file as text (also /proc files, whose size reads as 0); the caller frees it.
+ * NULL when it cannot be read. */
 static inline char *read_text(const char *path)
 {
     FILE *f = fopen(path, "rb");
     if (!f) return NULL;
-    fseek(f, 0, SEEK_END);
-    long size = ftell(f);
-    fseek(f, 0, SEEK_SET);
-    char *text = malloc(size + 1);
-    size_t got = fread(text, 1, size, f);
-    text[got] = 0;
+    size_t size = 0, cap = 4096, got;
+    char *text = malloc(cap);
+    while ((got = fread(text + size, 1, cap - size - 1, f)) > 0) {
+        size += got;
+        if (size + 1 == cap) text = realloc(text, cap *= 2);
+    }
+    text[size] = 0;
     fclose(f);
     return text;
 }
