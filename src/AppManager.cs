@@ -69,6 +69,11 @@ namespace SpeedBall
 
         private void MainWindow_OnOfficeOpend()
         {
+            // The suite's switch and the user's "don't remind" date come first.
+            if (!AppContext.GetInstance().UseOfficeReminder || !EvritraBusiness.MessageIsVailable(EmMessage.OfficeFind))
+            {
+                return;
+            }
             // Mode is read before logging so the log records the state the decision used.
             EmBallMode old_Mode = AppContext.GetInstance().BollMode;
             Evritra.BigData.BigDataMethod.reportEvent("S0036", null, null, null, null, null, null);
@@ -99,6 +104,10 @@ namespace SpeedBall
 
         private void MainWindow_OnNeedRestNotify()
         {
+            if (!AppContext.GetInstance().UseLongtimeReminder || !EvritraBusiness.MessageIsVailable(EmMessage.LongTimeWork))
+            {
+                return;
+            }
             Evritra.BigData.BigDataMethod.reportEvent("S0042", null, null, null, null, null, null);
             LogHelper.Info("长时间使用电脑了");
 

@@ -85,9 +85,7 @@ namespace SpeedBall.SearchView
 
         private void HideWindow_Animation_Completed(object sender, EventArgs e)
         {
-            // This sets the pin-up level rather than clearing it, unlike the other close paths,
-            // and it dereferences uihost without the null check used in Window_Loaded.
-            uihost.SetPinup(EmPinLevel.OtherViewShow);
+            uihost?.UnSetPinup(EmPinLevel.OtherViewShow);
             this.Close();
             // Clearing the field lets the next GetInstance call build a fresh window, since a
             // closed Window cannot be shown again.

@@ -1,6 +1,7 @@
 using System;
 using System.Diagnostics;
 using System.IO;
+using System.Reflection;
 using Xunit;
 
 namespace SpeedBall.Tests
@@ -74,6 +75,23 @@ namespace SpeedBall.Tests
                 }
             }
             Directory.Delete(Path.GetDirectoryName(fake), true);
+        }
+
+        [Fact]
+        public void EachWatcherEventGetsItsOwnMessage()
+        {
+            MethodInfo create = typeof(AppManager).GetMethod("MessageCreateInfo", BindingFlags.Instance | BindingFlags.NonPublic);
+            var office = (MessageInfo)create.Invoke(AppManager.GetInstance(), new object[] { EmMessage.OfficeFind });
+            var rest = (MessageInfo)create.Invoke(AppManager.GetInstance(), new object[] { EmMessage.LongTimeWork });
+
+            Assert.Equal(EmMessage.OfficeFind, office.MessageType);
+            Assert.Equal("立即查找", office.ButtonTitle);
+            Assert.StartsWith("写文档的时候", office.Info);
+            Assert.Equal("../SkinImage/WidgetIcon/icon_office.png", office.IcoImage);
+            Assert.Equal(EmMessage.LongTimeWork, rest.MessageType);
+            Assert.Equal("好的", rest.ButtonTitle);
+            Assert.StartsWith("在电脑前太久", rest.Info);
+            Assert.Equal("../SkinImage/WidgetIcon/bubble_common.png", rest.BackgroundImage);
         }
     }
 }
