@@ -753,15 +753,15 @@ namespace SpeedBall
                 switch (Version)
                 {
                     case 40:
-                        var ii3 = new ItemInfo { Id = -1024, Title = "新闻热点", Category = "p_webext", Command = "cmd_webext", Param = "https://show.example/pcmanager/smartaid.html?", Ico = "../SkinImage/Search/xiangxiu.png" };
-                        var ii2 = new ItemInfo { Id = -1023, Title = "日历", Category = "p_webext", Command = "cmd_webext", Param = "http://calendar.example/index.html", Ico = "../SkinImage/Search/calender.png" };
+                        var ii3 = new ItemInfo { Id = -1024, Title = "新闻热点", Category = "p_webext", Command = "cmd_webext", Param = EvritraBusiness.URL_xiangxiu, Ico = "../SkinImage/Search/xiangxiu.png" };
+                        var ii2 = new ItemInfo { Id = -1023, Title = "日历", Category = "p_webext", Command = "cmd_webext", Param = EvritraBusiness.URL_Calender, Ico = "../SkinImage/Search/calender.png" };
 
                         ls.Add(ii2);
                         ls.Add(ii3);
                         break;
                     case 50:
-                        var ii0 = new ItemInfo { Id = -1024, Title = "新闻热点", Category = "p_webext", Command = "cmd_webext", Param = "https://show.example/pcmanager/smartaid.html?", Ico = "../SkinImage/Search/xiangxiu.png" };
-                        var ii1 = new ItemInfo { Id = -1023, Title = "日历", Category = "p_webext", Command = "cmd_webext", Param = "http://calendar.example/index.html", Ico = "../SkinImage/Search/calender.png" };
+                        var ii0 = new ItemInfo { Id = -1024, Title = "新闻热点", Category = "p_webext", Command = "cmd_webext", Param = EvritraBusiness.URL_xiangxiu, Ico = "../SkinImage/Search/xiangxiu.png" };
+                        var ii1 = new ItemInfo { Id = -1023, Title = "日历", Category = "p_webext", Command = "cmd_webext", Param = EvritraBusiness.URL_Calender, Ico = "../SkinImage/Search/calender.png" };
 
                         ls.Add(ii1);
                         ls.Add(ii0);
@@ -928,7 +928,7 @@ namespace SpeedBall
                     Title = "新闻热点",
                     Category = "p_webext",
                     Command = "cmd_webext",
-                    Param = "https://show.example/pcmanager/smartaid.html?",
+                    Param = EvritraBusiness.URL_xiangxiu,
                     Ico = "../SkinImage/Search/xiangxiu.png"
                 });
 
@@ -938,7 +938,7 @@ namespace SpeedBall
                     Title = "日历",
                     Category = "p_webext",
                     Command = "cmd_webext",
-                    Param = "http://calendar.example/index.html",
+                    Param = EvritraBusiness.URL_Calender,
                     Ico = "../SkinImage/Search/calender.png"
                 });
 
@@ -1059,7 +1059,7 @@ namespace SpeedBall
                     Title = "新闻热点",
                     Category = "p_webext",
                     Command = "cmd_webext",
-                    Param = "https://show.example/pcmanager/smartaid.html?",
+                    Param = EvritraBusiness.URL_xiangxiu,
                     Ico = "../SkinImage/Search/xiangxiu.png"
                 });
 
@@ -1069,7 +1069,7 @@ namespace SpeedBall
                     Title = "日历",
                     Category = "p_webext",
                     Command = "cmd_webext",
-                    Param = "http://calendar.example/index.html",
+                    Param = EvritraBusiness.URL_Calender,
                     Ico = "../SkinImage/Search/calender.png"
                 });
 

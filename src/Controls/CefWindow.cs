@@ -309,6 +309,9 @@ namespace SpeedBall.Controls
             bActived = active;
 
             OnActiveChanged?.Invoke(active);
+            // The browser's report comes from its own thread; a second later the foreground is
+            // checked again on the UI thread.
+            check_timer.Dispatcher.BeginInvoke(System.Windows.Threading.DispatcherPriority.Normal, new Action(check_timer.Start));
         }
 
         private void Check_timer_Tick(object sender, EventArgs e)

@@ -15,6 +15,8 @@ namespace SpeedBall.Controls
         {
             CefWindow.GetInstance().OnActiveChanged += active => OnWinActivedThread?.Invoke(active);
             CefWindow.GetInstance().OnMouseEnter += enter => OnMouseEnterThread?.Invoke(enter);
+            // Links the page opens go to the default browser.
+            CefWindow.GetInstance().OnUrlOpen += url => Dispatcher.BeginInvoke(new Action(() => EvritraBusiness.RunCommand("cmd_web", url)));
             SizeChanged += (sender, e) => UpdateUILayout();
         }
 

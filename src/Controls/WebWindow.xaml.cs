@@ -242,7 +242,7 @@ namespace SpeedBall.Controls
             LogHelper.WriteLog("LoadCompleted:" + e.Uri.ToString());
             // The weather page is matched as an exact string, so any other form of that URL falls
             // to the general zoom below.
-            if (e.Uri.ToString() == "https://xw.tianqi.qq.com/")
+            if (e.Uri.ToString() == EvritraBusiness.URL_Weather)
             {
                 WebBrowser browser = sender as WebBrowser;
                 DisableJsElement(browser);
@@ -339,15 +339,15 @@ namespace SpeedBall.Controls
         private WebExtType GetUrlType(string url)
         {
             WebExtType type = WebExtType.None;
-            if (url.Contains("https://show.portal.example/PCManager/smatrAid.html?"))
+            if (url.Contains(EvritraBusiness.URL_xiangxiu))
             {
                 type = WebExtType.Xiangxiu;
             }
-            else if (url.Contains("http://ad.yandui.com/index.html"))
+            else if (url.Contains(EvritraBusiness.URL_Calender))
             {
                 type = WebExtType.Calender;
             }
-            else if (url.Contains("https://xw.tianqi.qq.com/"))
+            else if (url.Contains(EvritraBusiness.URL_Weather))
             {
                 type = WebExtType.Weather;
             }
