@@ -49,15 +49,15 @@ namespace SpeedBall
     }
 
     /// <summary>
-    /// Why a window pins its host. MentorShow ranks above every pin reason; only the user's own
-    /// close (SelfClose) releases it.
+    /// Why a window pins its host. MentorShow ranks highest: a mentor pin is released only by
+    /// the mentor window itself.
     /// </summary>
     public enum EmPinLevel
     {
         OtherViewShow,
         TextSearchBlock,
-        MentorShow,
-        SelfClose
+        SelfClose,
+        MentorShow
     }
 
     public enum EmMessage
