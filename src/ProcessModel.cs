@@ -53,6 +53,14 @@ namespace SpeedBall
         }
 
         /// <summary>
+        /// The size in MB: Size is shown in MB or, below 0.01 MB, in KB.
+        /// </summary>
+        public double SizeInMB()
+        {
+            return System.Convert.ToDouble(Size) / (SizeUnit == "KB" ? 1024 : 1);
+        }
+
+        /// <summary>
         /// Gives GId::Name::IsChecked::Visible, for example "7::chrome::True::True".
         /// </summary>
         public string ToStringForDebug()

@@ -608,9 +608,9 @@ namespace SpeedBall
                 if (0 == result)
                 {
                     item.isKilled = true;
-                    // This adds the size of each successfully killed item as it was shown in the
-                    // list, in MB (rows below 0.01 MB are shown in KB). Failed kills add nothing.
-                    killedMemSize += Convert.ToDouble(item.size) / (processViewData.ProcessList[killProcessMap[item]].SizeUnit == "KB" ? 1024 : 1);
+                    // This adds the size of each successfully killed item's row, in MB. Failed kills
+                    // add nothing.
+                    killedMemSize += processViewData.ProcessList[killProcessMap[item]].SizeInMB();
                     LogHelper.WriteLog(string.Format("Kill process success.[Process Name] : {0}", item.name));
 
                 }

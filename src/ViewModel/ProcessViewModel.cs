@@ -31,8 +31,7 @@ namespace SpeedBall.ViewModel
             double temp = 0;
             foreach (ProcessModel item in _ProcessList)
             {
-                // Sizes are shown in MB or, below 0.01 MB, in KB; the sum is in MB.
-                temp += System.Convert.ToDouble(item.Size) / (item.SizeUnit == "KB" ? 1024 : 1);
+                temp += item.SizeInMB();
             }
             return temp;
         }
