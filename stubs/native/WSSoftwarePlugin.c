@@ -69,13 +69,12 @@ int GetInstallSoftwareInfo(wchar16 *buf, int *len)
     int cc = 256;
     query("apps", NULL, files, &cc);
     size_t cap = 64 + (size_t)cc * 1700, used = 0;
-    char *json = malloc(cap), item[1700], desc[800], path[800];
+    char *json = malloc(cap), desc[800], path[800];
     used += snprintf(json + used, cap - used, "[");
     for (int i = 0; i < cc; i++) {
         utf16_to_8(files[i].fdesc, desc, sizeof desc);
         utf16_to_8(files[i].fpath, path, sizeof path);
-        snprintf(item, sizeof item, "%s{\"name\":\"%s\",\"installPath\":\"%s\",\"iconPath\":\"\"}", i ? "," : "", desc, path);
-        used += snprintf(json + used, cap - used, "%s", item);
+        used += snprintf(json + used, cap - used, "%s{\"name\":\"%s\",\"installPath\":\"%s\",\"iconPath\":\"\"}", i ? "," : "", desc, path);
     }
     used += snprintf(json + used, cap - used, "]");
     if ((int)used + 1 > *len) {
