@@ -70,6 +70,8 @@ namespace SpeedBall.SearchView
         protected override void OnCustomLoaded()
         {
 
+            // The docked panel never fades in, so it is made opaque once loaded.
+            IsWindowsHide = false;
             GridTieTop.MouseEnter += GridTieTop_MouseEnter;
             GridTieTop.MouseLeave += GridTieTop_MouseLeave;
             sbTieTop = LoadAnimatTiePop();

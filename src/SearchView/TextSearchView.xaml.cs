@@ -192,12 +192,14 @@ namespace SpeedBall.SearchView
 					btn = new CheckBox();
                     btn.Style = this.Resources["CheckBox_XiangXiu_Style"] as Style;
 					btn.Content = item;
+					btn.DataContext = item;
 					WebButtonManager.AddButton(btn as CheckBox);
 				}
 				else
                 {
                     btn = new Button();
                     btn.Content = item;
+                    btn.DataContext = item;
 
                     if (!string.IsNullOrEmpty(item.IcoHover))
                     {
@@ -2429,7 +2431,7 @@ namespace SpeedBall.SearchView
             }
             else
             {
-                ucwebbrowser.Visibility = Visibility.Hidden;
+                ucwebbrowser.Visibility = Visibility.Collapsed;
             }
         }
 
