@@ -18,6 +18,22 @@ namespace SpeedBall.Controls
             // Links the page opens go to the default browser.
             CefWindow.GetInstance().OnUrlOpen += url => Dispatcher.BeginInvoke(new Action(() => EvritraBusiness.RunCommand("cmd_web", url)));
             SizeChanged += (sender, e) => UpdateUILayout();
+            // The browser is a separate native window: it follows this pane's visibility, and a
+            // page that finishes loading while the pane is up is shown then.
+            IsVisibleChanged += (sender, e) => ShowWeb();
+            CefWindow.GetInstance().OnLoaded += code => Dispatcher.BeginInvoke(new Action(ShowWeb));
+        }
+
+        private void ShowWeb()
+        {
+            if (IsVisible)
+            {
+                CefShow();
+            }
+            else
+            {
+                CefHide(EmHideReason.Force);
+            }
         }
 
         public event Action<bool> OnWinActivedThread;

@@ -731,7 +731,7 @@ namespace SpeedBall.Widget {
         /// </summary>
         private void listResult_KeyDown(object sender, KeyEventArgs e) {
             if (e.Key == Key.Up || e.Key == Key.Down) {
-                WTextSearchView.GetInstance().ucTextInput.Focus();
+                WTextSearchView.GetInstance().ucTextInput.txtInput.Focus();
             }
         }
 

@@ -1051,7 +1051,7 @@ namespace SpeedBall.Widget
                 if (ucTextInput.Text.Length > 0)
                 {
                     ucTextInput.Clear();
-                    ucTextInput.Focus();
+                    ucTextInput.txtInput.Focus();
                 }
                 else
                 {
