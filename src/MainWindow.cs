@@ -298,6 +298,7 @@ namespace SpeedBall
 			LoadBallLight();
 			LoadAccTrun_NewAcc();
 			LoadWaveAnimat();
+			LoadRocketAnimat();
 			this.sbExtPop = this.LoadExtAnimatByPop();
 			this.sbShrPop = this.LoadShrAnimatByPop();
 			LogHelper.WriteLog("end win load");
@@ -1522,6 +1523,8 @@ namespace SpeedBall
 			WraperData.GetInstance().MemoryRatio = APIWraper.GetMemoryRatio();
 			WraperData.GetInstance().TimerStart();
 			this.AnimatAcce_new.Visibility = Visibility.Collapsed;
+			// The ring lets go of the animated 33 and follows its MemoryRatio binding again.
+			this.UCctrs1.BeginAnimation(Controls.UCRing.PercentProperty, null);
 			this.SwitchView(EmBallMode.Normal);
 			// The hide timer starts only if the mouse has already left; otherwise
 			// Window_MouseLeave starts it.
@@ -1888,6 +1891,10 @@ namespace SpeedBall
 			{
 				Console.WriteLine("MouseDBClick==2 {0:ssfff}", DateTime.Now);
 				this.sbAccTrun.Stop();
+				// A stopped storyboard raises no Completed, so the counters and the animation
+				// layer are restored here.
+				WraperData.GetInstance().TimerStart();
+				this.AnimatAcce_new.Visibility = Visibility.Collapsed;
 				this.SwitchView(EmBallMode.Normal);
 				Action action = new Action(this.Action_PopProcess);
 				// The deep acceleration command is posted so the stop and view switch take effect

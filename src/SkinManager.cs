@@ -25,6 +25,8 @@ namespace SpeedBall
             if (!listeners.Contains(listener))
             {
                 listeners.Add(listener);
+                // A new listener starts with the current (saved) skin.
+                listener.OnSkinChanged(AppContext.GetInstance().CurrentSkin);
             }
         }
 

@@ -48,31 +48,35 @@ namespace SpeedBall.Tests
         }
 
         [Fact]
-        public void ListenersHearLightStyleAndPatternChangesOnce()
+        public void ListenersHearTheSkinOnRegisteringThenLightStyleAndPatternChangesOnce()
         {
             var skins = new SkinManager();
             var stays = new Listener();
             var leaves = new Listener();
-            skins.RegistListen(stays);
-            skins.RegistListen(stays);
-            skins.RegistListen(leaves);
-            skins.UnRegistListen(leaves);
             AppContext ctx = AppContext.GetInstance();
             EmSkin before = ctx.CurrentSkin;
             try
             {
+                ctx.CurrentSkin = EmSkin.Cloud;
+                skins.UpdateLightStyle();
+                skins.RegistListen(stays);
+                skins.RegistListen(stays);
+                skins.RegistListen(leaves);
+                skins.UnRegistListen(leaves);
+                Assert.Equal(new List<EmSkin> { EmSkin.Cloud }, stays.Seen);
+
                 ctx.CurrentSkin = EmSkin.Rescuer;
                 skins.UpdateLightStyle();
                 Assert.Equal(EmLightStyle.Dark, ctx.CurLightStyle);
                 skins.UpdateLightStyle();
-                Assert.Equal(new List<EmSkin> { EmSkin.Rescuer }, stays.Seen);
+                Assert.Equal(new List<EmSkin> { EmSkin.Cloud, EmSkin.Rescuer }, stays.Seen);
 
                 ctx.CurrentSkin = EmSkin.Cloud;
                 skins.UpdateLightStyle();
                 Assert.Equal(EmLightStyle.Light, ctx.CurLightStyle);
                 skins.SwitchStyle(EmUIPattern.Widget);
-                Assert.Equal(new List<EmSkin> { EmSkin.Rescuer, EmSkin.Cloud, EmSkin.Cloud }, stays.Seen);
-                Assert.Empty(leaves.Seen);
+                Assert.Equal(new List<EmSkin> { EmSkin.Cloud, EmSkin.Rescuer, EmSkin.Cloud, EmSkin.Cloud }, stays.Seen);
+                Assert.Equal(new List<EmSkin> { EmSkin.Cloud }, leaves.Seen);
             }
             finally
             {
