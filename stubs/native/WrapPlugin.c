@@ -1,5 +1,6 @@
 /* Stand-in for the suite's WrapPlugin.dll: the configuration getters read files under
- * $SPEEDBALL_STUB_DIR/config, and the memory and network figures come from this machine's /proc. */
+ * $SPEEDBALL_STUB_DIR/config (one file a getter, config/<Function>.txt, a setter writing the file
+ * its getter reads), and the memory and network figures come from this machine's /proc. */
 #include <time.h>
 #include "stub.h"
 
@@ -10,7 +11,9 @@ static int copy_file(const char *name, wchar16 *buf, int len)
     char path[1024];
     char *text = stub_path(name, path, sizeof path) ? read_text(path) : NULL;
     if (!text) { if (len > 0) buf[0] = 0; return 0; }
-    int needed = (int)strlen(text) + 1;
+    size_t end = strlen(text);
+    while (end && (text[end - 1] == '\n' || text[end - 1] == '\r')) text[--end] = 0;
+    int needed = (int)end + 1;
     if (needed > len) { free(text); return -1; }
     utf8_to_16(text, buf, len);
     free(text);
@@ -36,6 +39,91 @@ int GetMachineType(wchar16 *buf, int len)
 {
     return copy_file("config/MachineType.txt", buf, len);
 }
+
+/* The number in config/<name>.txt; fallback, meaning "off" or "none", when the file is absent. */
+static int number(const char *name, int fallback)
+{
+    char file[256], path[1024];
+    snprintf(file, sizeof file, "config/%s.txt", name);
+    char *text = stub_path(file, path, sizeof path) ? read_text(path) : NULL;
+    int value = text ? atoi(text) : fallback;
+    free(text);
+    return value;
+}
+
+/* Text getters: 0 and the text of config/<Function>.txt (empty when absent). */
+#define TEXT_GETTER(name) int name(wchar16 *buf, int len) { return copy_file("config/" #name ".txt", buf, len); }
+TEXT_GETTER(GetAppChannel)
+TEXT_GETTER(GetAppVersion)
+TEXT_GETTER(GetHotWordChannel)
+TEXT_GETTER(GetWidgetDefaultModeChannel)
+TEXT_GETTER(GetInstallPath)
+TEXT_GETTER(GetCPUVersion)
+TEXT_GETTER(GetDeviceMac)
+TEXT_GETTER(GetDeviceSN)
+TEXT_GETTER(GetLUDPMacAddress)
+
+/* Switches and machine checks: the number in config/<Function>.txt, off (0) when absent. */
+#define SWITCH(name) int name(void) { return number(#name, 0) != 0; }
+SWITCH(UseSearchPanel)
+SWITCH(UseOfficeReminder)
+SWITCH(UseLongtimeReminder)
+SWITCH(IsDrariBexPC)
+SWITCH(IsGameSeting)
+SWITCH(IsZhengJiuZhePC)
+SWITCH(IsNeedReboot)
+SWITCH(IsSpeakerInstalled)
+SWITCH(GetGameNoDisStatus)
+
+/* Policies and the hot-word interval: -1, "not configured", when absent. */
+int GetBrowserPolicy(void) { return number("GetBrowserPolicy", -1); }
+int GetXiangxiuPolicy(void) { return number("GetXiangxiuPolicy", -1); }
+int GetHotwordUpdateInterval(void) { return number("GetHotwordUpdateInterval", -1); }
+
+/* No overclocking is supported here unless the file says so. */
+unsigned int GetOCSupportType(void) { return (unsigned int)number("GetOCSupportType", 0); }
+
+/* Writes the file GetGameNoDisStatus reads; true when it was written. */
+int SetGameNoDisStatus(int status)
+{
+    char path[1024];
+    if (!stub_path("config/GetGameNoDisStatus.txt", path, sizeof path)) return 0;
+    FILE *f = fopen(path, "w");
+    if (!f) return 0;
+    fprintf(f, "%d\n", status ? 1 : 0);
+    return fclose(f) == 0;
+}
+
+/* The suite starts for the named module; nothing needs preparing here. */
+int Initialize(const wchar16 *module) { return 0; }
+
+/* The speed-ball settings "day_showtimes interval_time display_time display_percent" from
+ * config/GetSpeedBallAPI.txt; a value the file does not give is left unchanged. -1 when absent. */
+int GetSpeedBallAPI(int *day_showtimes, int *interval_time, int *display_time, int *display_percent)
+{
+    char path[1024];
+    char *text = stub_path("config/GetSpeedBallAPI.txt", path, sizeof path) ? read_text(path) : NULL;
+    if (!text) return -1;
+    int v[4];
+    int *out[4] = { day_showtimes, interval_time, display_time, display_percent };
+    int got = sscanf(text, "%d %d %d %d", &v[0], &v[1], &v[2], &v[3]);
+    for (int i = 0; i < got; i++) *out[i] = v[i];
+    free(text);
+    return 0;
+}
+
+/* The smart-home browser's path, from config/WP_GetSmartHomePath.txt; the caller's buffer holds
+ * 255 characters. False when none is installed. */
+int WP_GetSmartHomePath(wchar16 *buf)
+{
+    return copy_file("config/WP_GetSmartHomePath.txt", buf, 255) == 0 && buf[0] != 0;
+}
+
+/* Nothing can be launched here: the smart-home app is not installed. */
+int LaunchSmartHome(void) { return 0; }
+
+/* No game zone was started, so there is nothing to release. */
+int UnInitGameZone(void) { return 1; }
 
 static long long meminfo(const char *key)
 {

@@ -38,6 +38,21 @@ namespace SpeedBall.Tests
         }
 
         [Fact]
+        public void TheSuiteSpeedBallSettingsComeAfterTheConfiguration()
+        {
+            using (var stub = new StubDirectory())
+            {
+                stub.Write("config/SpeedBall.json", "{\"display_time\":5,\"display_percent\":70}");
+                stub.Write("config/GetSpeedBallAPI.txt", "3 60 12");
+                var config = new ConfigFacade();
+                config.Initialize();
+
+                Assert.Equal(12, config.display_time);
+                Assert.Equal(70, config.display_percent);
+            }
+        }
+
+        [Fact]
         public void DelegateCommandRunsItsActionWithTheParameter()
         {
             object seen = null;

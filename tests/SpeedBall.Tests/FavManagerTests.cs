@@ -89,8 +89,10 @@ namespace SpeedBall.Tests
             using (var stub = new StubDirectory())
             {
                 string notepad = stub.Write("apps/Notepad.exe", "");
+                stub.Write("apps/Say \"Hi\".exe", "");
                 List<ItemInfo> soft = FavManager.GetSoftListData();
-                ItemInfo item = Assert.Single(soft);
+                Assert.Equal(new[] { "Notepad", "Say \"Hi\"" }, soft.Select(x => x.Title).OrderBy(x => x));
+                ItemInfo item = soft.Single(x => x.Title == "Notepad");
                 Assert.Equal("Notepad", item.Title);
                 Assert.Equal(notepad, item.Command);
                 Assert.Equal("p_app", item.Category);

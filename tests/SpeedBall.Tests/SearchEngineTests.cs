@@ -32,6 +32,25 @@ namespace SpeedBall.Tests
         }
 
         [Fact]
+        public void AKeywordFindsTheAppItStandsForUnderItsTitle()
+        {
+            using (var stub = new StubDirectory())
+            {
+                stub.WriteLocal(@"\evritra\devicecenter\profiles\desktop.db3", "");
+                string notepad = stub.Write("apps/Notepad.exe", "");
+                stub.Write("apps/Paint.exe", "");
+                stub.Write("keyword/jsb", "notepad.exe\n记事本\n");
+
+                var result = new List<SearchItem>();
+                new AppSearchEngin().SearchText("JSB", ref result);
+
+                var item = Assert.Single(result);
+                Assert.Equal("记事本", item.Title);
+                Assert.Equal(notepad, item.FilePath);
+            }
+        }
+
+        [Fact]
         public void WithoutIndexTheInstalledAppListIsSearched()
         {
             using (var stub = new StubDirectory())
