@@ -345,7 +345,7 @@ namespace SpeedBall.Widget
             OnTextChanged?.Invoke();
         }
         /// <summary>
-        /// Enter does nothing while the search view state is None.
+        /// Enter does nothing while the search view state is Null.
         /// </summary>
         private void txtInput_PreviewKeyDown(object sender, KeyEventArgs e)
         {

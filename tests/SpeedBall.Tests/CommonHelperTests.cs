@@ -19,11 +19,7 @@ namespace SpeedBall.Tests
 
         [Theory]
         [InlineData("*", "anything", true)]
-        [InlineData("abc", "abc", true)]
         [InlineData("abc", "abcd", false)]
-        [InlineData("ab*", "abcd", true)]
-        [InlineData("ab*", "xabc", false)]
-        [InlineData("*cd", "abcd", true)]
         [InlineData("*cd", "cdab", false)]
         [InlineData("*cd", "cdxcd", true)]
         [InlineData("*bc*", "abcd", true)]

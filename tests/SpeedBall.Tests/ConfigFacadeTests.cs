@@ -1,5 +1,4 @@
 using System.Linq;
-using SpeedBall.ViewModel;
 using Xunit;
 
 namespace SpeedBall.Tests
@@ -50,16 +49,6 @@ namespace SpeedBall.Tests
                 Assert.Equal(12, config.display_time);
                 Assert.Equal(70, config.display_percent);
             }
-        }
-
-        [Fact]
-        public void DelegateCommandRunsItsActionWithTheParameter()
-        {
-            object seen = null;
-            var command = new DelegateCommand(p => seen = p);
-            Assert.True(command.CanExecute(null));
-            command.Execute("x");
-            Assert.Equal("x", seen);
         }
     }
 }

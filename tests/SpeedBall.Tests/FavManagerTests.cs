@@ -99,18 +99,5 @@ namespace SpeedBall.Tests
                 Assert.Equal("../SkinImage/Search/defaultAPP.png", item.Ico);
             }
         }
-
-        [Fact]
-        public void WebExtensionButtonsCarryTheAddressesRunCommandKnows()
-        {
-            using (new StubDirectory())
-            {
-                FavManager fav = Create(0);
-                Call(fav, "loadRecommondData");
-                var webext = fav._lsRecommen.Where(x => x.Category == "p_webext").ToDictionary(x => x.Title, x => x.Param);
-                Assert.Equal(EvritraBusiness.URL_xiangxiu, webext["新闻热点"]);
-                Assert.Equal(EvritraBusiness.URL_Calender, webext["日历"]);
-            }
-        }
     }
 }

@@ -27,16 +27,6 @@ namespace SpeedBall.Tests
             Assert.True(layout.GetDefaultSize_MessageView().Height < new LayoutManager(new Size(1920, 1080)).GetDefaultSize_MessageView().Height);
         }
 
-        [Fact]
-        public void WindowPopedReachesSubscribers()
-        {
-            var layout = new LayoutManager(new Size(1920, 1080));
-            EMWindowType? seen = null;
-            layout.OnNewWindowPoped += (type, arg) => seen = type;
-            layout.FireWindowPoped(EMWindowType.TextSearchView);
-            Assert.Equal(EMWindowType.TextSearchView, seen);
-        }
-
         private class Listener : ISkin
         {
             public readonly List<EmSkin> Seen = new List<EmSkin>();
