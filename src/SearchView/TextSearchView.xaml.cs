@@ -192,14 +192,12 @@ namespace SpeedBall.SearchView
 					btn = new CheckBox();
                     btn.Style = this.Resources["CheckBox_XiangXiu_Style"] as Style;
 					btn.Content = item;
-					btn.DataContext = item;
 					WebButtonManager.AddButton(btn as CheckBox);
 				}
 				else
                 {
                     btn = new Button();
                     btn.Content = item;
-                    btn.DataContext = item;
 
                     if (!string.IsNullOrEmpty(item.IcoHover))
                     {
@@ -214,6 +212,8 @@ namespace SpeedBall.SearchView
                 btn.Click += FavBtn_Click;
 				btn.MouseRightButtonUp += Btn_MouseRightButtonUp;
 				btn.ToolTip = item.Title;
+				// The buttons' templates bind Title and IcoHover against the DataContext.
+				btn.DataContext = item;
 				this.spLinks.Children.Add(btn);
 			}
 		}
@@ -1673,6 +1673,8 @@ namespace SpeedBall.SearchView
 				btn.MouseRightButtonUp -= Btn_MouseRightButtonUp;
 				btn.MouseRightButtonUp += Btn_MouseRightButtonUp;
 				btn.ToolTip = item.Title;
+				// The buttons' templates bind Title and IcoHover against the DataContext.
+				btn.DataContext = item;
 				this.spLinks.Children.Add(btn);
 			}
 
