@@ -8,8 +8,7 @@
  * absent file gives an empty text, which the caller treats as "no configuration". */
 static int copy_file(const char *name, wchar16 *buf, int len)
 {
-    char path[1024];
-    char *text = stub_path(name, path, sizeof path) ? read_text(path) : NULL;
+    char *text = stub_text(name);
     if (!text) { if (len > 0) buf[0] = 0; return 0; }
     size_t end = strlen(text);
     while (end && (text[end - 1] == '\n' || text[end - 1] == '\r')) text[--end] = 0;
@@ -43,9 +42,9 @@ int GetMachineType(wchar16 *buf, int len)
 /* The number in config/<name>.txt; fallback, meaning "off" or "none", when the file is absent. */
 static int number(const char *name, int fallback)
 {
-    char file[256], path[1024];
+    char file[256];
     snprintf(file, sizeof file, "config/%s.txt", name);
-    char *text = stub_path(file, path, sizeof path) ? read_text(path) : NULL;
+    char *text = stub_text(file);
     int value = text ? atoi(text) : fallback;
     free(text);
     return value;
@@ -101,8 +100,7 @@ int Initialize(const wchar16 *module) { return 0; }
  * config/GetSpeedBallAPI.txt; a value the file does not give is left unchanged. -1 when absent. */
 int GetSpeedBallAPI(int *day_showtimes, int *interval_time, int *display_time, int *display_percent)
 {
-    char path[1024];
-    char *text = stub_path("config/GetSpeedBallAPI.txt", path, sizeof path) ? read_text(path) : NULL;
+    char *text = stub_text("config/GetSpeedBallAPI.txt");
     if (!text) return -1;
     int v[4];
     int *out[4] = { day_showtimes, interval_time, display_time, display_percent };

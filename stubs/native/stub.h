@@ -61,3 +61,10 @@ static inline char *read_text(const char *path)
     fclose(f);
     return text;
 }
+
+/* The text of name under the stand-in folder; NULL when it cannot be read. The caller frees it. */
+static inline char *stub_text(const char *name)
+{
+    char path[1024];
+    return stub_path(name, path, sizeof path) ? read_text(path) : NULL;
+}
