@@ -73,6 +73,7 @@ SWITCH(IsZhengJiuZhePC)
 SWITCH(IsNeedReboot)
 SWITCH(IsSpeakerInstalled)
 SWITCH(GetGameNoDisStatus)
+SWITCH(IsEvritraAppsChannel)
 
 /* Policies and the hot-word interval: -1, "not configured", when absent. */
 int GetBrowserPolicy(void) { return number("GetBrowserPolicy", -1); }
