@@ -41,6 +41,7 @@ namespace SpeedBall
         protected override void OnMouseLeave(MouseEventArgs e)
         {
             m_isClickable = false;
+            m_click = false;
             base.OnMouseLeave(e);
         }
         protected override void OnMouseLeftButtonUp(MouseButtonEventArgs e)

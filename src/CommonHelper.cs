@@ -34,7 +34,7 @@ namespace SpeedBall
             if (Directory.Exists(dir))
                 return;
             var parent = Path.GetDirectoryName(dir);
-            if (!Directory.Exists(parent))
+            if (!string.IsNullOrEmpty(parent) && !Directory.Exists(parent))
                 CreateDirectory(parent);
             Directory.CreateDirectory(dir);
         }

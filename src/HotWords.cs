@@ -38,9 +38,8 @@ namespace SpeedBall
             // This is safe even when the fetch failed, because SaveHotwordDatToFile ignores null
             // and empty lists.
             this.SaveHotwordDatToFile(this.HotWordsList);
-            // A web result of an empty list (rather than null) skips this fallback, so GetAHotWord
-            // returns "" until the next tick.
-            if (this.HotWordsList == null)
+            // A failed fetch or an empty list falls back to the words saved in the file.
+            if (this.HotWordsList == null || this.HotWordsList.Count == 0)
             {
                 this.errorWeb = true;
                 this.UpdateHotWordList();
@@ -90,8 +89,13 @@ namespace SpeedBall
             try
             {
                 var request = (HttpWebRequest)WebRequest.Create(new Uri(URL_HotWord));
-                var response = (HttpWebResponse)request.GetResponse();
-                var jsoninfo = JObject.Parse(new StreamReader(response.GetResponseStream()).ReadToEnd().ToString());
+                string body;
+                using (var response = (HttpWebResponse)request.GetResponse())
+                using (var reader = new StreamReader(response.GetResponseStream()))
+                {
+                    body = reader.ReadToEnd();
+                }
+                var jsoninfo = JObject.Parse(body);
                 if (jsoninfo == null)
                 {
                     return null;
@@ -149,7 +153,9 @@ namespace SpeedBall
                 return null;
             }
             StreamReader sr = new StreamReader(hotfile);
-            JObject jobject = JObject.Parse(sr.ReadToEnd().ToString());
+            string text = sr.ReadToEnd();
+            sr.Close();
+            JObject jobject = JObject.Parse(text);
             if (jobject == null)
             {
                 return null;
@@ -166,7 +172,6 @@ namespace SpeedBall
                 // "word" field.
                 list.Add(data[index].ToString());
             }
-            sr.Close();
             return list;
         }
 

@@ -1012,7 +1012,7 @@ namespace SpeedBall
 			double num2 = -((double)(count - 1)) * num / 2.0;
 			KeySpline keySpline = new KeySpline(0.52, 0.95, 0.86, 1.0);
 			Storyboard storyboard = new Storyboard();
-			for (int i = 0; i < count; i++)
+			for (int i = 0; i < count && i < list.Count; i++)
 			{
 				double d = 0.0;
 				double d2 = 0.0;
@@ -2129,6 +2129,10 @@ namespace SpeedBall
 					itemInfo.Command,
 					itemInfo.Param
 				});
+			}
+			else
+			{
+				return;
 			}
 			// Telemetry by category; unknown categories are not reported.
 			if (itemInfo.Category == "p_lva")

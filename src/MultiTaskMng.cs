@@ -69,12 +69,11 @@ namespace SpeedBall
             }
             catch (Exception ex)
             {
-                throw ex;
+                LogHelper.WriteLog(ex.ToString());
             }
 
 
-            // Reached only when Run returns normally. After an exception the event stays unset,
-            // and RunWait waits the full timeout.
+            // Reached whether Run returns or throws, so RunWait does not wait the full timeout.
             mtask.Event.Set();
         }
 

@@ -584,10 +584,10 @@ namespace SpeedBall
         {
 
             WindowInteropHelper helper = new WindowInteropHelper(mainWindow);
-            int exStyle = (int)WindowsStyleAPI.GetWindowLong(helper.Handle, (int)-16);
+            int exStyle = (int)WindowsStyleAPI.GetWindowLong(helper.Handle, (int)-20);
             exStyle &= ~(int)WindowsStyleAPI.ExtendedWindowStyles.WS_EX_APPWINDOW;
             exStyle |= unchecked((int)WindowsStyleAPI.ExtendedWindowStyles.WS_EX_WINDOWEDGE);
-            WindowsStyleAPI.SetWindowLong(helper.Handle, (int)-16, (IntPtr)exStyle);
+            WindowsStyleAPI.SetWindowLong(helper.Handle, (int)-20, (IntPtr)exStyle);
 
             // Index -20 is the extended style. Tool-window style keeps the window off the taskbar
             // and Alt+Tab.

@@ -80,10 +80,13 @@ namespace SpeedBall.Common
             {
                 try
                 {
-                    SaveClipboardImageToFile(Imaging.CreateBitmapSourceFromHIcon(
-                        System.Drawing.Icon.ExtractAssociatedIcon(fullpath).Handle,
-                        System.Windows.Int32Rect.Empty,
-                                 System.Windows.Media.Imaging.BitmapSizeOptions.FromEmptyOptions()), iconPath);
+                    using (System.Drawing.Icon icon = System.Drawing.Icon.ExtractAssociatedIcon(fullpath))
+                    {
+                        SaveClipboardImageToFile(Imaging.CreateBitmapSourceFromHIcon(
+                            icon.Handle,
+                            System.Windows.Int32Rect.Empty,
+                                     System.Windows.Media.Imaging.BitmapSizeOptions.FromEmptyOptions()), iconPath);
+                    }
 
                 }
                 catch (Exception ex)

@@ -63,8 +63,8 @@ namespace SpeedBall.Common
             // failure is only logged.
             if (!RegisterHotKey(handle,//当前窗口句柄
                     messageID,//消息名称，整数且不能重复
-                    KeyModifiers.Control | KeyModifiers.Alt,//组合键
-                    Keys.S //具体键
+                    key,//组合键
+                    key1 //具体键
                 ))
             {
                 LogHelper.WriteLog("注册快捷键失败");

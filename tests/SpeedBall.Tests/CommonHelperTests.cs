@@ -1,3 +1,4 @@
+using System.IO;
 using Xunit;
 
 namespace SpeedBall.Tests
@@ -14,6 +15,25 @@ namespace SpeedBall.Tests
                 Assert.Equal("Legion Y7000P", type);
                 Assert.True(CommonHelper.MatchString("ThinkPad*;Legion*", type));
                 Assert.False(CommonHelper.MatchString("ThinkPad*", type));
+            }
+        }
+
+        [Fact]
+        public void CreateDirectoryMakesMissingParentsAndASingleRelativeName()
+        {
+            string name = "speedball-" + System.Guid.NewGuid().ToString("N");
+            string nested = Path.Combine(Path.GetTempPath(), name, "a", "b");
+            try
+            {
+                CommonHelper.CreateDirectory(nested);
+                CommonHelper.CreateDirectory(name);
+                Assert.True(Directory.Exists(nested));
+                Assert.True(Directory.Exists(name));
+            }
+            finally
+            {
+                Directory.Delete(Path.Combine(Path.GetTempPath(), name), true);
+                Directory.Delete(name);
             }
         }
 

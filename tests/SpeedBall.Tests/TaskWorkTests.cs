@@ -77,5 +77,31 @@ namespace SpeedBall.Tests
             Assert.True(TestDispatcher.PumpUntil(() => !work.IsBusy));
             Assert.False(completed);
         }
+
+        private class PoolTask : IMTask
+        {
+            public bool Throws;
+
+            public MTaskState State { get; set; }
+
+            public void Run()
+            {
+                if (Throws)
+                {
+                    throw new System.InvalidOperationException("boom");
+                }
+            }
+        }
+
+        [Fact]
+        public void RunWaitOutlivesAThrowingTaskAndDoesNotWaitItsTimeout()
+        {
+            var ok = new PoolTask();
+            var watch = System.Diagnostics.Stopwatch.StartNew();
+            new MultiTaskMng(new IMTask[] { ok, new PoolTask { Throws = true } }).RunWait(5000);
+
+            Assert.True(watch.ElapsedMilliseconds < 4000);
+            Assert.Equal(MTaskState.Finish, ok.State);
+        }
     }
 }
