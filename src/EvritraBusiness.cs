@@ -527,9 +527,8 @@ namespace SpeedBall
             {
                 RegistryKey localMachine = Registry.CurrentUser;
                 const string fk = @"SOFTWARE\Evritra\PcManager\AccelBall\";
-                // The key is opened for write with full control and created only if absent; the
-                // method returns true even when writing fails, so the result does not show
-                // success.
+                // The key is opened for write with full control and created only if absent; a
+                // failed write returns false.
                 RegistryKey rkHive = localMachine.OpenSubKey(fk, RegistryKeyPermissionCheck.ReadWriteSubTree, RegistryRights.FullControl);
                 if (rkHive == null)
                 {
@@ -537,11 +536,13 @@ namespace SpeedBall
                 }
 
                 rkHive.SetValue(Key, Value);
+                rkHive.Close();
                 LogHelper.WriteLog("SaveConfigIml From Registry Key :" + Key + "  Value : " + Value, null);
             }
             catch (Exception ex)
             {
                 LogHelper.WriteLog(ex.ToString(), null);
+                return false;
             }
             return true;
         }
@@ -642,7 +643,7 @@ namespace SpeedBall
                 // The path casing differs from the writer's; registry key names are
                 // case-insensitive, so both refer to the same key.
                 const string fk = @"SOFTWARE\Evritra\PCmanager\AccelBall\";
-                RegistryKey rkHive = Registry.CurrentUser.OpenSubKey(fk, true);
+                using RegistryKey rkHive = Registry.CurrentUser.OpenSubKey(fk, true);
 
                 if (rkHive != null)
                 {
@@ -952,9 +953,9 @@ namespace SpeedBall
             {
                 try
                 {
-                    // The URL is passed unquoted after "--url=", so a URL containing spaces is
-                    // split into several arguments.
-                    string urlParam = "--url=" + param;
+                    // The URL is quoted after "--url=", so a URL containing spaces stays one
+                    // argument.
+                    string urlParam = "--url=\"" + param + "\"";
                     string fromParam = "--from=searchpanel";
                     param = urlParam + " " + fromParam;
                     Process.Start(browserPath.ToString(), param);
@@ -1221,8 +1222,8 @@ namespace SpeedBall
                 LogHelper.WriteLog(ex.ToString(), null);
 
             }
-            //只要不出错，返回true成功
-            return true;
+            //出错时返回false
+            return false;
         }
 
         public static bool GetGameNoDisStatus()
@@ -1331,8 +1332,6 @@ namespace SpeedBall
                 pcmpath += @"EvritraPcManager.exe";
                 if (File.Exists(pcmpath))
                 {
-                    // The launch is reported as true even when the executable is missing, so
-                    // callers cannot tell that nothing was started.
                     LogHelper.WriteLog("open pcm " + pcmpath + parm);
                     if (!string.IsNullOrEmpty(parm))
                     {
@@ -1346,7 +1345,7 @@ namespace SpeedBall
                 }
                 else
                 {
-                    return true;
+                    return false;
                 }
 
 
@@ -1397,7 +1396,7 @@ namespace SpeedBall
             {
                 LogHelper.WriteLog(ex.ToString(), null);
             }
-            return true;
+            return false;
         }
 
         public static int ClearMemory(APIWraper.pfClearMemoryCallback CM_Callback)

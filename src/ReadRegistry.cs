@@ -54,7 +54,7 @@ namespace SpeedBall
         public static bool GetEvritraTopspeedMode(bool b)
         {
             string strOut = "";
-            RegistryKey Key = Registry.CurrentUser.OpenSubKey(@"SOFTWARE\Evritra\PcManager\Configs", true);
+            using RegistryKey Key = Registry.CurrentUser.OpenSubKey(@"SOFTWARE\Evritra\PcManager\Configs", true);
 
             try
             {
@@ -69,7 +69,10 @@ namespace SpeedBall
             {
                 // Seeds the value with 1 when it is absent. strOut stays empty, so this call
                 // returns false, and b is not applied until the next call.
-                Registry.CurrentUser.CreateSubKey(@"SOFTWARE\Evritra\PcManager\Configs").SetValue("topspeedmode", "1", RegistryValueKind.DWord);
+                using (RegistryKey configs = Registry.CurrentUser.CreateSubKey(@"SOFTWARE\Evritra\PcManager\Configs"))
+                {
+                    configs.SetValue("topspeedmode", "1", RegistryValueKind.DWord);
+                }
             }
             if (strOut != "")
             {
@@ -77,12 +80,18 @@ namespace SpeedBall
                 {
                     // With RegistryValueKind.DWord, SetValue converts the string "1" to the DWORD
                     // number 1.
-                    Registry.CurrentUser.CreateSubKey(@"SOFTWARE\Evritra\PcManager\Configs").SetValue("topspeedmode", "1", RegistryValueKind.DWord);
+                    using (RegistryKey configs = Registry.CurrentUser.CreateSubKey(@"SOFTWARE\Evritra\PcManager\Configs"))
+                    {
+                        configs.SetValue("topspeedmode", "1", RegistryValueKind.DWord);
+                    }
                     return true;
                 }
                 else
                 {
-                    Registry.CurrentUser.CreateSubKey(@"SOFTWARE\Evritra\PcManager\Configs").SetValue("topspeedmode", "0", RegistryValueKind.DWord);
+                    using (RegistryKey configs = Registry.CurrentUser.CreateSubKey(@"SOFTWARE\Evritra\PcManager\Configs"))
+                    {
+                        configs.SetValue("topspeedmode", "0", RegistryValueKind.DWord);
+                    }
                     return true;
                 }
             }
@@ -100,7 +109,7 @@ namespace SpeedBall
         public static bool GetEvritraTopspeedMode()
         {
             bool isMode = false;
-            RegistryKey Key = Registry.CurrentUser.OpenSubKey(@"SOFTWARE\Evritra\PcManager\Configs", true);
+            using RegistryKey Key = Registry.CurrentUser.OpenSubKey(@"SOFTWARE\Evritra\PcManager\Configs", true);
 
             try
             {
@@ -162,7 +171,10 @@ namespace SpeedBall
         {
             try
             {
-                Registry.CurrentUser.CreateSubKey(@"SOFTWARE\Evritra\PcManager\Configs").SetValue("first_showTips", string.Format("{0}", value), RegistryValueKind.String);
+                using (RegistryKey configs = Registry.CurrentUser.CreateSubKey(@"SOFTWARE\Evritra\PcManager\Configs"))
+                {
+                    configs.SetValue("first_showTips", string.Format("{0}", value), RegistryValueKind.String);
+                }
             }
             catch (Exception ex)
             {
@@ -179,7 +191,7 @@ namespace SpeedBall
         public static bool GetFirstShowTips()
         {
             string ret = "";
-            RegistryKey Key = Registry.CurrentUser.OpenSubKey(@"SOFTWARE\Evritra\PcManager\Configs", true);
+            using RegistryKey Key = Registry.CurrentUser.OpenSubKey(@"SOFTWARE\Evritra\PcManager\Configs", true);
             try
             {
                 if (Key != null)
@@ -212,13 +224,16 @@ namespace SpeedBall
         /// </summary>
         public static bool SetTodayShowCount(int value = 0)
         {
-            Registry.CurrentUser.CreateSubKey(@"SOFTWARE\Evritra\PcManager\Configs").SetValue("today_showCount", string.Format("{0};{1}", DateTime.Now.ToString("yyyyMMdd"), value), RegistryValueKind.String);
+            using (RegistryKey configs = Registry.CurrentUser.CreateSubKey(@"SOFTWARE\Evritra\PcManager\Configs"))
+            {
+                configs.SetValue("today_showCount", string.Format("{0};{1}", DateTime.Now.ToString("yyyyMMdd"), value), RegistryValueKind.String);
+            }
             return true;
         }
         public static int GetTodayShowCount()
         {
             string ret = "";
-            RegistryKey Key = Registry.CurrentUser.OpenSubKey(@"SOFTWARE\Evritra\PcManager\Configs", true);
+            using RegistryKey Key = Registry.CurrentUser.OpenSubKey(@"SOFTWARE\Evritra\PcManager\Configs", true);
             int currShowCount = 0;
             try
             {
@@ -261,7 +276,10 @@ namespace SpeedBall
         {
             try
             {
-                Registry.CurrentUser.CreateSubKey(@"SOFTWARE\Evritra\PcManager\Configs").SetValue("oneday_report", DateTime.Now.ToString("yyyyMMdd") ?? "", RegistryValueKind.String);
+                using (RegistryKey configs = Registry.CurrentUser.CreateSubKey(@"SOFTWARE\Evritra\PcManager\Configs"))
+                {
+                    configs.SetValue("oneday_report", DateTime.Now.ToString("yyyyMMdd") ?? "", RegistryValueKind.String);
+                }
                 return true;
             }
             catch (Exception ex)
@@ -280,7 +298,7 @@ namespace SpeedBall
             // find the same date and return false. A missing subkey returns true on every call,
             // and so does an exception.
             string ret = "";
-            RegistryKey Key = Registry.CurrentUser.OpenSubKey(@"SOFTWARE\Evritra\PcManager\Configs", true);
+            using RegistryKey Key = Registry.CurrentUser.OpenSubKey(@"SOFTWARE\Evritra\PcManager\Configs", true);
             try
             {
                 if (Key != null)

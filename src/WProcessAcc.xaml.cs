@@ -167,9 +167,9 @@ namespace SpeedBall
                 LogHelper.WriteLog(string.Format("process win GetAcceProcess {0} {1}", result, buf.ToString()));
 
             }
-            catch
+            catch (Exception ex)
             {
-
+                LogHelper.WriteLog(string.Format("调用WrapPlugin.dll 异常[{0}]", ex.Message));
             }
             // If GetAcceProcess threw, result keeps its initial -2 and is reported as "no value".
             this.result_int = result;
@@ -334,6 +334,8 @@ namespace SpeedBall
             // Rows must be removed before the effect is chosen, because the Total check below
             // counts the rows that remain.
             RemoveKilledeProcessData(indexList);
+            // The remaining rows are striped again in their new order.
+            SetZeBarEffect();
             accelecrateStatus = Status.Accelecrating;
             currentPos.Text = string.Format("加速中");
             additionInfo.Text = string.Format("加速进行中");
@@ -428,15 +430,15 @@ namespace SpeedBall
             int result = this.result_int;
             LogHelper.WriteLog("获取进程信息 result=" + result);
             // -1 means the first call's buffer was too short. The call is repeated here on the UI
-            // thread with the same BUFFER_LEN.
+            // thread with twice BUFFER_LEN.
             if (result == -1)
             {
-                StringBuilder buf = new StringBuilder("", BUFFER_LEN);
+                StringBuilder buf = new StringBuilder("", BUFFER_LEN * 2);
 
                 LogHelper.WriteLog(string.Format("调用WrapPlugin.dll 函数名[GetAcceProcess] 参数buffer[{0} 参数BUFFER_LEN[{1}]", buf.ToString(), BUFFER_LEN.ToString()));
                 try
                 {
-                    result = APIWraper.GetAcceProcess(buf, BUFFER_LEN);//展示进程信息
+                    result = APIWraper.GetAcceProcess(buf, BUFFER_LEN * 2);//展示进程信息
                 }
                 catch (Exception ex)
                 {
@@ -593,8 +595,8 @@ namespace SpeedBall
                 StringBuilder buf = new StringBuilder(jsonString);
                 LogHelper.WriteLog(string.Format("调用WrapPlugin.dll 函数名[KillAcceProcess] 参数[{0}]", jsonString.ToString()));
 
-                // If KillAcceProcess throws, result stays 0 and the item is handled as killed.
-                int result = 0;
+                // If KillAcceProcess throws, result stays -1 and the item is handled as not killed.
+                int result = -1;
                 try
                 {
                     
@@ -701,6 +703,9 @@ namespace SpeedBall
 
             //两处给按钮赋值是因为在dotnet方法执行过程中ＵＩ没有机会刷新
             accelerate.Content = "正在加速..";
+            // Disabled until GoBackToMainThread, so a second click cannot clear the lists the
+            // worker is reading.
+            accelerate.IsEnabled = false;
             //新起线程来进行操作 避免出现背景声相应异常
             Thread t = new Thread(new ThreadStart(ThreadStartingPointKillProcess));
             t.SetApartmentState(ApartmentState.STA);

@@ -220,19 +220,19 @@ namespace SpeedBall.Views
                 case Status.CleanTrash:
                     {
                         target = "";
-                        args = "startacce";
+                        args = "cleanup autostart";
                         break;
                     }
                 case Status.LowBattery:
                     {
                         target = "";
-                        args = "cleanup autostart";
+                        args = "";
                         break;
                     }
                 case Status.OpeningAcceleract:
                     {
                         target = "";
-                        args = "";
+                        args = "startacce";
                         break;
                     }
                 default:
