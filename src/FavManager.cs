@@ -917,6 +917,8 @@ namespace SpeedBall
             catch (Exception e)
             {
                 LogHelper.WriteLog("loadData " + e.Message);
+                // A file that cannot be parsed gives the defaults, as a missing one does.
+                needload = _lsdisplay.Count == 0;
             }
             if (needload)
             {

@@ -290,15 +290,15 @@ namespace SpeedBall.SearchEngine
                     }
                     result.AddRange(winresult);
 
-                    // Sorts by tag, highest first. The comparer never returns 0, even for equal
-                    // tags, so the order of ties is not fixed.
+                    // Sorts by tag, highest first; equal tags compare as 0, and the order of ties
+                    // is not fixed.
                     result.Sort((x, y) =>
                     {
                         if (x == null || y == null)
                         {
                             return 1;
                         }
-                        return x.tag < y.tag ? 1 : -1;
+                        return y.tag.CompareTo(x.tag);
                     });
 
                 }

@@ -111,7 +111,9 @@ namespace SpeedBall.SearchEngine
                 HttpWebRequest request = WebRequest.Create(url) as HttpWebRequest;
                 request.Credentials = CredentialCache.DefaultCredentials;
                 request.UserAgent = @"Mozilla/4.0 (compatible; MSIE 6.0; Windows NT 5.1 )";
-                string jsonString = new StreamReader(request.GetResponse().GetResponseStream(), Encoding.UTF8).ReadToEnd();
+                using WebResponse response = request.GetResponse();
+                using StreamReader reader = new StreamReader(response.GetResponseStream(), Encoding.UTF8);
+                string jsonString = reader.ReadToEnd();
 
 
                 JObject jo = null;

@@ -213,8 +213,8 @@ namespace SpeedBall.SearchEngine
         }
 
         /// <summary>
-        /// Results come from the database only. If the database is still not ready, the method
-        /// returns before the RecentList fallback branch can run.
+        /// Results come from the database once it is ready, else from the folders that Initialize
+        /// scanned into RecentList.
         /// </summary>
         public void SearchText(string text, ref List<SearchItem> result)
         {
@@ -232,10 +232,6 @@ namespace SpeedBall.SearchEngine
                 if (bDB_OK)
                 {
                     isInited = true;
-                }
-                else
-                {
-                    return;
                 }
             }
 
@@ -256,12 +252,11 @@ namespace SpeedBall.SearchEngine
 
             int cnt_res = result.Count;
 
-            // These prefix checks look at the full path, so they match only paths that begin with
-            // those characters, not file names.
+            // The prefix checks look at the file name, so office temporary files are dropped.
             result.RemoveAll(x => x.FilePath.EndsWith(".exe", StringComparison.OrdinalIgnoreCase)
                 || x.FilePath.EndsWith(".dll", StringComparison.OrdinalIgnoreCase)
-                || x.FilePath.StartsWith("~", StringComparison.OrdinalIgnoreCase)
-                || x.FilePath.StartsWith("$", StringComparison.OrdinalIgnoreCase)
+                || Path.GetFileName(x.FilePath).StartsWith("~", StringComparison.OrdinalIgnoreCase)
+                || Path.GetFileName(x.FilePath).StartsWith("$", StringComparison.OrdinalIgnoreCase)
             );
 
             if (result.Count != cnt_res)

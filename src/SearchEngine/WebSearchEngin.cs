@@ -190,7 +190,7 @@ namespace SpeedBall.SearchEngine
                 HttpWebRequest req = (HttpWebRequest)HttpWebRequest.Create(url);
                 req.Credentials = CredentialCache.DefaultCredentials;
                 req.UserAgent = "Mozilla/4.0 (compatible; MSIE 6.0; Windows NT 5.1 )";
-                HttpWebResponse resp = (HttpWebResponse)req.GetResponse();
+                using HttpWebResponse resp = (HttpWebResponse)req.GetResponse();
                 Stream revStream = resp.GetResponseStream();
                 Encoding coding = Encoding.UTF8;
                 // Falls back to UTF-8 when the response names no charset.

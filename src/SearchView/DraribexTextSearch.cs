@@ -37,8 +37,8 @@ namespace SpeedBall.SearchView
         static Action DelegateOnSendCloseMsg = OnSendCloseMsg;
         static Action DelegateOnStartupByParam = OnStartupByParam;
         /// <summary>
-        /// Stops hovering from restarting the restore animation while it is running. It is set in
-        /// Animat_TopRecover and cleared in both Completed handlers.
+        /// Stops hovering from starting the restore animation while either animation runs. It is
+        /// set when each begins and cleared in both Completed handlers.
         /// </summary>
         bool IsAnimating = false;
         Storyboard sbTieTop;
@@ -119,6 +119,7 @@ namespace SpeedBall.SearchView
             {
                 SwitchView(EmBallMode.Tie_Top);
                 RefreshUIForTie(true);
+                IsAnimating = true;
                 sbTieTop.Begin();
             }
         }
@@ -404,6 +405,7 @@ namespace SpeedBall.SearchView
             RefreshUIForTie(true);
 
 
+            IsAnimating = true;
             sbTieTop.Begin();
 
         }

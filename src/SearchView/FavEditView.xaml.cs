@@ -58,10 +58,10 @@ namespace SpeedBall.SearchView
 
         private void FavEditView_KeyDown(object sender, KeyEventArgs e)
         {
-            if (e.Key == Key.Return)
+            if (e.Key == Key.Return && btnOk.IsEnabled)
             {
-                // Enter works like the OK button. A null event argument is fine because
-                // btnOk_Click never reads it.
+                // Enter works like the OK button, and not while it is disabled. A null event
+                // argument is fine because btnOk_Click never reads it.
                 this.btnOk_Click(this, null);
             }
         }
@@ -294,6 +294,7 @@ namespace SpeedBall.SearchView
             else
             {
                 PopShow("啊哦，路径不太对\r\n  请确认后重试");
+                openFileDialog = null;
                 return;
             }
             openFileDialog.Filter = "*.exe|*.exe";
@@ -490,7 +491,7 @@ namespace SpeedBall.SearchView
 
             }
             BigDataMethod.AddSoftware(BigDataEvritraWelcomePageEvent.添加网址, ListToString(list));
-            this.txtAppInput.Focus();   //显示推荐网址的时候，让光标切换到软件输入框
+            this.txtInput.Focus();   //显示推荐网址的时候，让光标切换到网址输入框
         }
         #endregion
 

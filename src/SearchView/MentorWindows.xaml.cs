@@ -92,6 +92,10 @@ namespace SpeedBall.SearchView
         private void HideWindow_Animation_Completed(object sender, EventArgs e)
         {
             Close();
+            if (uihost != null)
+            {
+                uihost.UnSetPinup(EmPinLevel.OtherViewShow);
+            }
         }
         private void ShowWindow_Animation_Completed(object sender, EventArgs e)
         {

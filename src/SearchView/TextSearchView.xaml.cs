@@ -526,8 +526,7 @@ namespace SpeedBall.SearchView
                 {
 					sb.Append(item.Title).Append('+');
                 }
-				// The favourite titles are joined with '+' once and cached; later changes to the
-				// favourites are not reflected.
+				// The favourite titles are joined with '+' and cached until the panel hides.
 				bigdata_fav = sb.ToString().TrimEnd('+');
             }
 			return bigdata_fav;
@@ -537,6 +536,7 @@ namespace SpeedBall.SearchView
 		{
 			LogHelper.WriteLog("SbWindowHide_Completed");
 			currentState = EmUIState.Hide;
+			bigdata_fav = null;
 			// Input and layout are reset 150 ms after the fade-out, so the next show starts empty.
 			Action x = this.WindowShow_Init;
 			DelayWorker.DelayInvoke(150, x);
@@ -647,7 +647,7 @@ namespace SpeedBall.SearchView
 		{
 			string text = this.txtInput.Text;
 
-			if (string.IsNullOrEmpty(text))
+			if (string.IsNullOrWhiteSpace(text))
 			{
 				return;
 			}
@@ -655,10 +655,9 @@ namespace SpeedBall.SearchView
 			System.Text.StringBuilder strBd = new System.Text.StringBuilder();
 			foreach (string str in arrWord)
 			{
-				// Each word becomes a group such as "(ab)+|", so matches of any word in a title
-				// are split out and shown in bold; special regex characters in the input can make
-				// the pattern invalid, which is caught.
-				strBd.AppendFormat("({0})+|", str);
+				// Each escaped word becomes a group such as "((?:ab)+)|", so matches of any word in
+				// a title, repeats included, are split out whole and shown in bold.
+				strBd.AppendFormat("((?:{0})+)|", System.Text.RegularExpressions.Regex.Escape(str));
 			}
 			System.Text.RegularExpressions.Regex r = null;
 			try
@@ -1052,6 +1051,10 @@ namespace SpeedBall.SearchView
 			}
 
 			int pos = headindex + 1;
+			// The scan may stop at the last CMS row; the header stands above the CMS rows.
+			while ( ( ( this.listResult.Items[headindex] as ListBoxItem ).Content as SearchItem ).Category == cate_CMS ) {
+				--headindex;
+			}
 			int num = 0;
 			//增加新条目
 			this.WEB_RESULT_COUNT = 0;
@@ -2304,7 +2307,7 @@ namespace SpeedBall.SearchView
 			if (item != null)
 			{
 				// 去掉按钮区域
-				if (new Point(item.Width - 30, 30).X < e.GetPosition(item).X)
+				if (new Point(item.ActualWidth - 30, 30).X < e.GetPosition(item).X)
 					return;
 
 

@@ -605,17 +605,17 @@ namespace SpeedBall.Widget {
         private void HighLightSelectText()
         {
             string input = WTextSearchView.GetInstance().GetInputText();
-            if (String.IsNullOrEmpty(input))
+            if (String.IsNullOrWhiteSpace(input))
                 return;
 
             // Typed words are split on spaces. Each word becomes an escaped, captured alternative,
-            // so regex metacharacters are matched literally. Example: input "ab c" gives
-            // "(ab)+|(c)+".
+            // so regex metacharacters are matched literally and a repeat is captured whole.
+            // Example: input "ab c" gives "((?:ab)+)|((?:c)+)".
             var strs = input.Split(new char[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
             StringBuilder sb = new StringBuilder();
             foreach (var str in strs)
             {
-                sb.AppendFormat("({0})+|", Regex.Escape(str));
+                sb.AppendFormat("((?:{0})+)|", Regex.Escape(str));
             }
 
             Regex reg = null;

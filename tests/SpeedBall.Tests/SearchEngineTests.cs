@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using System.Text;
 using SpeedBall.SearchEngine;
@@ -86,6 +87,23 @@ namespace SpeedBall.Tests
                 Assert.True(engine.IsDBInited);
                 Assert.Equal(new[] { report, old }, result.Select(x => x.FilePath).OrderBy(x => x));
                 Assert.All(result, x => Assert.Equal("file", x.Category));
+            }
+        }
+
+        [Fact]
+        public void WithoutIndexFileSearchTakesTheScannedFolders()
+        {
+            using (var stub = new StubDirectory())
+            {
+                string plan = stub.Write("home/plan.docx", "");
+                stub.Write("home/notes.txt", "");
+                var engine = new LocalFileEngin();
+                engine.ReadFolder(Path.Combine(stub.Root, "home"), SearchOption.TopDirectoryOnly);
+                var result = new List<SearchItem>();
+                engine.SearchText("PLAN", ref result);
+
+                Assert.False(engine.bDB_OK);
+                Assert.Equal(new[] { plan }, result.Select(x => x.FilePath));
             }
         }
 
