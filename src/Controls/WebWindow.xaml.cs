@@ -207,9 +207,10 @@ namespace SpeedBall.Controls
         /// </summary>
         private double GetDPI()
         {
-            var dpi = System.Drawing.Graphics.FromHwnd(new System.Windows.Interop.WindowInteropHelper(MainWindow.GetInstance()).Handle).DpiX / 96 * 100;
-
-            return dpi;
+            using (var graphics = System.Drawing.Graphics.FromHwnd(new System.Windows.Interop.WindowInteropHelper(MainWindow.GetInstance()).Handle))
+            {
+                return graphics.DpiX / 96 * 100;
+            }
         }
 
         /// <summary>
@@ -321,6 +322,8 @@ namespace SpeedBall.Controls
                 // null, the first call always navigates.
                 if (oldtype == newtype && timeSpan.TotalMinutes <= timeSpanMinute)
                 {
+                    // No LoadCompleted follows, so the page counts as loaded.
+                    IsLoadding = false;
                     return;
                 }
 

@@ -361,9 +361,10 @@ namespace SpeedBall.Widget
                     "content","enter");
                 // Enter presses within 1500 ms of the last accepted one are dropped. For example,
                 // with a press accepted at 10000, a press at 11200 is ignored and one at 11600 is
-                // accepted.
+                // accepted. The difference is taken unsigned, so it holds once the tick count has
+                // wrapped to negative.
                 int current = e.Timestamp;
-                if (current - lastTimeStamp > timeValue)
+                if ((uint)(current - lastTimeStamp) > timeValue)
                 {
                     WTextSearchView.GetInstance().SearchContentKeyEnter(this.txtInput.Text);
                     lastTimeStamp = current;

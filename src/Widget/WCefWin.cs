@@ -53,6 +53,8 @@ namespace SpeedBall.Widget
 
         private void btnclose_Click(object sender, RoutedEventArgs e)
         {
+            // Closing the browser ends its message loop, so the browser thread shuts CEF down.
+            MessageHelper.PostMessage(new IntPtr(this.nBrowserId), (int)WM.CLOSE, IntPtr.Zero, IntPtr.Zero);
             base.Close();
         }
 
@@ -103,25 +105,31 @@ namespace SpeedBall.Widget
             // The flag is appended to the host command line so CEF runs its own message loop.
             string cef_cmd = Environment.CommandLine + "  --multi_threaded_message_loop";
             // Init, callback registration and browser creation must run in this order on one
-            // thread, which then blocks in the message loop.
+            // background thread, which then blocks in the message loop and shuts CEF down after it.
             Thread thread = new Thread(delegate () {
                 CelWrap.cef_wraper_init(cef_cmd, "");
                 static_callback = new CelWrap.delegate_fp_cef_wraper_callback(WCefWin.cef_callback);
                 CelWrap.cef_wraper_set_callback(static_callback);
                 this.nBrowserId = CelWrap.cef_wraper_create_browser(loadUrl, handle, windowparam);
                 CelWrap.cef_wraper_run_messageloop();
+                CelWrap.cef_wraper_run_shutdown();
             });
             // STA is set before Start, since the apartment cannot be changed once the thread runs.
             thread.SetApartmentState(ApartmentState.STA);
+            thread.IsBackground = true;
             thread.Start();
         }
 
         private void Window_SizeChanged(object sender, SizeChangedEventArgs e)
         {
-            System.Windows.Point point = base.PointToScreen(new System.Windows.Point(base.Width, base.Height));
-            // Resizes the native browser window to the window's bottom-right corner in screen
-            // coordinates.
-            WindowsHelper.SetWindowPos(new IntPtr(this.nBrowserId), IntPtr.Zero, 0, 0, (int) point.X, (int) point.Y, 0x42);
+            // Nothing to resize until the browser thread has created the browser.
+            if (this.nBrowserId == 0)
+            {
+                return;
+            }
+            // Resizes the native browser window to the window's size, 50 shorter as when it was
+            // created; its position is kept.
+            WindowsHelper.SetWindowPos(new IntPtr(this.nBrowserId), IntPtr.Zero, 0, 0, (int) base.Width, ((int) base.Height) - 50, 0x42);
         }
     }
 }

@@ -55,6 +55,7 @@ namespace SpeedBall.Widget
             catch (System.Exception ex)
             {
                 LogHelper.WriteLog("parse Evritra Info" + ex.Message);
+                return;
             }
             string headImg = jobj["headimg"].ToString();
             string nickName = jobj["sensitivename"].ToString();
@@ -363,15 +364,15 @@ namespace SpeedBall.Widget
                 }
             }
 
-            // Only exact counts change the state. For example, 4 or 6 visible buttons set Normal,
-            // and any other count keeps the previous value.
+            // Only exact counts change the state. For example, 4 visible buttons set Normal, 6 set
+            // More, and any other count keeps the previous value.
             if (item == Amount_FuncNormal)
             {
                 funcDisPlayState = FuncDisPlayState.Normal;
             }
             if (item == Amount_FuncMore)
             {
-                funcDisPlayState = FuncDisPlayState.Normal;
+                funcDisPlayState = FuncDisPlayState.More;
             }
 
             for (int i = 0; i < softPanel.Children.Count; i++)

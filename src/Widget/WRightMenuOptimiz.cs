@@ -12,8 +12,8 @@ namespace SpeedBall.Widget
     public partial class WRightMenuOptimiz : Window
     {
         /// <summary>
-        /// Set in SetWinPostion on Loaded and used again in Window_Deactivated, so it stays null if
-        /// the window is deactivated before Loaded has run.
+        /// Set in SetWinPostion on Loaded and used again in Window_Deactivated. It stays null if
+        /// the window is deactivated before Loaded has run, and then no pin is held to release.
         /// </summary>
         private IUIPinup host;
         public WRightMenuOptimiz()
@@ -127,7 +127,7 @@ namespace SpeedBall.Widget
             // The close is queued rather than called directly, so the pin release below runs
             // first, while this handler is still active.
             this.Dispatcher.BeginInvoke(action);
-            host.UnSetPinup(EmPinLevel.OtherViewShow);
+            host?.UnSetPinup(EmPinLevel.OtherViewShow);
         }
          
 

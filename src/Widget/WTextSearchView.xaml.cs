@@ -748,18 +748,18 @@ namespace SpeedBall.Widget
         }
 
         /// <summary>
-        /// This is the only way into the delayed hide. Null is ignored. From Show or Showing,
-        /// AnimatHide is queued with a delay that depends on the reason, and the state moves to
-        /// ShowPreviewHide. From ShowPreviewHide, the hide is rescheduled with the new reason. Hide
-        /// and Hiding pass the assert but then throw, so callers check the state first (ForceShrank
-        /// does).
+        /// This is the only way into the delayed hide. Null and Hiding (already fading out) are
+        /// ignored. From Show or Showing, AnimatHide is queued with a delay that depends on the
+        /// reason, and the state moves to ShowPreviewHide. From ShowPreviewHide, the hide is
+        /// rescheduled with the new reason. Hide passes the assert but then throws, so callers
+        /// check the state first (ForceShrank does).
         /// </summary>
         private void stateReadyForHide(EmHideReason reason)
         {
            
             LogHelper.Debug("stateReadyForHide  : " + reason + " [ " + DebugState + " ]");
 
-            if (currentState == EmUIState.Null)
+            if (currentState == EmUIState.Null || currentState == EmUIState.Hiding)
                 return;
 
             GlobleVeriable.Assert(currentState == EmUIState.Show
