@@ -69,10 +69,7 @@ namespace SpeedBall
             {
                 // Seeds the value with 1 when it is absent. strOut stays empty, so this call
                 // returns false, and b is not applied until the next call.
-                using (RegistryKey configs = Registry.CurrentUser.CreateSubKey(@"SOFTWARE\Evritra\PcManager\Configs"))
-                {
-                    configs.SetValue("topspeedmode", "1", RegistryValueKind.DWord);
-                }
+                SetConfigsValue("topspeedmode", "1", RegistryValueKind.DWord);
             }
             if (strOut != "")
             {
@@ -80,18 +77,12 @@ namespace SpeedBall
                 {
                     // With RegistryValueKind.DWord, SetValue converts the string "1" to the DWORD
                     // number 1.
-                    using (RegistryKey configs = Registry.CurrentUser.CreateSubKey(@"SOFTWARE\Evritra\PcManager\Configs"))
-                    {
-                        configs.SetValue("topspeedmode", "1", RegistryValueKind.DWord);
-                    }
+                    SetConfigsValue("topspeedmode", "1", RegistryValueKind.DWord);
                     return true;
                 }
                 else
                 {
-                    using (RegistryKey configs = Registry.CurrentUser.CreateSubKey(@"SOFTWARE\Evritra\PcManager\Configs"))
-                    {
-                        configs.SetValue("topspeedmode", "0", RegistryValueKind.DWord);
-                    }
+                    SetConfigsValue("topspeedmode", "0", RegistryValueKind.DWord);
                     return true;
                 }
             }
@@ -165,16 +156,25 @@ namespace SpeedBall
 
         #region read and write from PcManager
         /// <summary>
+        /// Writes one value under the PcManager Configs key, creating the key if needed, and
+        /// closes it again.
+        /// </summary>
+        private static void SetConfigsValue(string name, object value, RegistryValueKind kind)
+        {
+            using (RegistryKey configs = Registry.CurrentUser.CreateSubKey(@"SOFTWARE\Evritra\PcManager\Configs"))
+            {
+                configs.SetValue(name, value, kind);
+            }
+        }
+
+        /// <summary>
         /// Stored as REG_SZ text such as "0", not as a DWORD.
         /// </summary>
         public static bool SetFirstShowTips(int value = 0)
         {
             try
             {
-                using (RegistryKey configs = Registry.CurrentUser.CreateSubKey(@"SOFTWARE\Evritra\PcManager\Configs"))
-                {
-                    configs.SetValue("first_showTips", string.Format("{0}", value), RegistryValueKind.String);
-                }
+                SetConfigsValue("first_showTips", string.Format("{0}", value), RegistryValueKind.String);
             }
             catch (Exception ex)
             {
@@ -224,10 +224,7 @@ namespace SpeedBall
         /// </summary>
         public static bool SetTodayShowCount(int value = 0)
         {
-            using (RegistryKey configs = Registry.CurrentUser.CreateSubKey(@"SOFTWARE\Evritra\PcManager\Configs"))
-            {
-                configs.SetValue("today_showCount", string.Format("{0};{1}", DateTime.Now.ToString("yyyyMMdd"), value), RegistryValueKind.String);
-            }
+            SetConfigsValue("today_showCount", string.Format("{0};{1}", DateTime.Now.ToString("yyyyMMdd"), value), RegistryValueKind.String);
             return true;
         }
         public static int GetTodayShowCount()
@@ -276,10 +273,7 @@ namespace SpeedBall
         {
             try
             {
-                using (RegistryKey configs = Registry.CurrentUser.CreateSubKey(@"SOFTWARE\Evritra\PcManager\Configs"))
-                {
-                    configs.SetValue("oneday_report", DateTime.Now.ToString("yyyyMMdd") ?? "", RegistryValueKind.String);
-                }
+                SetConfigsValue("oneday_report", DateTime.Now.ToString("yyyyMMdd") ?? "", RegistryValueKind.String);
                 return true;
             }
             catch (Exception ex)
