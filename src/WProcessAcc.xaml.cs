@@ -435,10 +435,10 @@ namespace SpeedBall
             {
                 StringBuilder buf = new StringBuilder("", BUFFER_LEN * 2);
 
-                LogHelper.WriteLog(string.Format("调用WrapPlugin.dll 函数名[GetAcceProcess] 参数buffer[{0} 参数BUFFER_LEN[{1}]", buf.ToString(), BUFFER_LEN.ToString()));
+                LogHelper.WriteLog(string.Format("调用WrapPlugin.dll 函数名[GetAcceProcess] 参数buffer[{0} 参数BUFFER_LEN[{1}]", buf.ToString(), buf.Capacity.ToString()));
                 try
                 {
-                    result = APIWraper.GetAcceProcess(buf, BUFFER_LEN * 2);//展示进程信息
+                    result = APIWraper.GetAcceProcess(buf, buf.Capacity);//展示进程信息
                 }
                 catch (Exception ex)
                 {
