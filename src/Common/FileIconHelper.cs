@@ -16,6 +16,9 @@ namespace SpeedBall.Common
                         uint dwFileAttributes, ref SHFILEINFO psfi, uint cbSizeFileInfo,
                         uint uFlags);
 
+        [DllImport("user32.dll")]
+        private static extern bool DestroyIcon(IntPtr hIcon);
+
         /// <summary>
         /// Field order and the 260 and 80 character buffers must match the native SHFILEINFO, since
         /// Marshal.SizeOf of it is passed as cbSizeFileInfo.
@@ -52,7 +55,10 @@ namespace SpeedBall.Common
         {
             SHFILEINFO shinfo = new SHFILEINFO();
             IntPtr hSuccess = SHGetFileInfo(FilePath, 0, ref shinfo, (uint)Marshal.SizeOf(shinfo), SHGFI_ICON | SHGFI_LARGEICON);
-            return System.Drawing.Icon.FromHandle(shinfo.hIcon);
+            // FromHandle does not own the shell's handle, so a copy is returned and the handle destroyed.
+            System.Drawing.Icon icon = (System.Drawing.Icon)System.Drawing.Icon.FromHandle(shinfo.hIcon).Clone();
+            DestroyIcon(shinfo.hIcon);
+            return icon;
         }
 
         public static System.Drawing.Icon getIcon2(string FilePath)

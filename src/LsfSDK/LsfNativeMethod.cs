@@ -149,8 +149,10 @@ namespace LsfSDK
             // freed right after.
             int ret = Login(realm, parentWindow, callback, memptr);
 
-            // Only the struct block is released here; the BSTRs it points to are not freed.
+            // The struct block and the BSTRs it points to are released here.
             System.Runtime.InteropServices.Marshal.FreeHGlobal(memptr);
+            foreach (System.IntPtr bstr in new[] { temp.CustomPhotoFullPath, temp.LoginTxt, temp.RealmImg, temp.MainColor, temp.Hideqq, temp.Hidesina, temp.UserType, temp.UAgreementTxt, temp.UAgreementUrl })
+                System.Runtime.InteropServices.Marshal.FreeBSTR(bstr);
             return ret;
        }
 
@@ -213,6 +215,8 @@ namespace LsfSDK
             int ret = LoginByGroup(realm, parentWindow, callback, memptr);
 
             System.Runtime.InteropServices.Marshal.FreeHGlobal(memptr);
+            foreach (System.IntPtr bstr in new[] { temp.CustomPhotoFullPath, temp.LoginTxt, temp.RealmImg, temp.MainColor, temp.Hideqq, temp.Hidesina, temp.UserType, temp.UAgreementTxt, temp.UAgreementUrl })
+                System.Runtime.InteropServices.Marshal.FreeBSTR(bstr);
             return ret;
        }
 

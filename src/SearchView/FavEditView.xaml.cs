@@ -329,6 +329,9 @@ namespace SpeedBall.SearchView
             // State is set first because AfterGetSoftwareList checks it when the background load
             // returns.
             state = State.AddApp;
+            // The counters are taken from this mode's own ticks and input, not the website mode's.
+            isCheckedCounter = appGrid.Items.OfType<ItemInfoViewModel>().Count(item => item.IsChecked);
+            hasWordCount = File.Exists(txtAppInput.Text) ? 1 : 0;
             BeforeSoftwareUIChanged();
             // Marks that a load may be in progress, so the next deactivation does not close the
             // window while the list is still loading.
@@ -475,6 +478,9 @@ namespace SpeedBall.SearchView
             // Every click on the website option rebuilds the list from GetRecommendList, which
             // also clears earlier ticks.
             state = State.AddWeb;
+            // The rebuilt list has no ticks; only the typed website still counts.
+            isCheckedCounter = 0;
+            hasWordCount = txtInput.Text != "" ? 1 : 0;
             this.WebUIChanged();
             List<ItemInfo> list = FavManager.GetIntance().GetRecommendList();
             ObservableCollection<ItemInfoViewModel> viewDataList = new ObservableCollection<ItemInfoViewModel>();

@@ -124,9 +124,9 @@ namespace SpeedBall.SearchView
         /// <param name="e"></param>
         protected override void OnClosing(System.ComponentModel.CancelEventArgs e)
         {
-            // Close never destroys the window. It is cancelled and the window is hidden, so the
-            // shared instance can be shown again.
-            e.Cancel = true;
+            // Close only hides the shared instance, so it can be shown again. A window that
+            // HideWindow has let go of really closes.
+            e.Cancel = _instance == this;
             Hide();
         }
         /// <summary>
@@ -165,10 +165,10 @@ namespace SpeedBall.SearchView
         public void HideWindow()
         {
             timer_CloseWindow.Stop();
-            Close();
-            // Unlike the other paths, this also drops the shared reference, so the next
-            // CreateInstance builds a new window.
+            // Unlike the other paths, this first drops the shared reference, so the window really
+            // closes and the next CreateInstance builds a new one.
             _instance = null;
+            Close();
             if (uihost != null)
             {
                 uihost.UnSetPinup(EmPinLevel.OtherViewShow);

@@ -207,9 +207,7 @@ namespace SpeedBall.Views
             return;
         }
         /// <summary>
-        /// Each status replaces target with an empty string before Process.Start. The exception
-        /// from that call is caught and only written to the console, so the click silently does
-        /// nothing on failure.
+        /// Each status opens the PC manager with its own arguments. A failed start is logged.
         /// </summary>
         private void color_text_MouseLeftButtonUp(object sender, MouseButtonEventArgs e)
         {
@@ -219,19 +217,16 @@ namespace SpeedBall.Views
             {
                 case Status.CleanTrash:
                     {
-                        target = "";
                         args = "cleanup autostart";
                         break;
                     }
                 case Status.LowBattery:
                     {
-                        target = "";
                         args = "";
                         break;
                     }
                 case Status.OpeningAcceleract:
                     {
-                        target = "";
                         args = "startacce";
                         break;
                     }
@@ -244,7 +239,7 @@ namespace SpeedBall.Views
             }
             catch (Exception ex)
             {
-                Console.WriteLine("color_te" + ex.Message);
+                LogHelper.WriteLog("color_te" + ex.Message);
             }
 
 
