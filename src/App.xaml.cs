@@ -16,7 +16,7 @@ namespace SpeedBall
         public const string SearchArgument = "-search";
 
         /// <summary>The private message that asks a running instance to open its search panel.</summary>
-        private const int WM_SHOWSEARCH = 18258;
+        internal const int WM_SHOWSEARCH = 18258;
 
         private static Mutex instanceMutex;
 

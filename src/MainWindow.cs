@@ -191,7 +191,7 @@ namespace SpeedBall
 			LogHelper.WriteLog("after InitializeComponent");
 			// Right docking line. The window sticks out 60 px past the right edge: on a 1920 wide
 			// screen with a 180 wide window this is 1920 - 180 + 60 = 1800.
-			this.FLAG_RANGE_RIGHT = SystemParameters.PrimaryScreenWidth - this.Width + 60.0;
+			this.FLAG_RANGE_RIGHT = SystemParameters.PrimaryScreenWidth - this.Width + OFFSET_RIGHT;
 			this.FLAG_RANGE_LEFT = 0.0;
 			// Lowest Top that keeps the window fully on the primary screen.
 			this.FLAG_RANGE_BOTTOM = SystemParameters.PrimaryScreenHeight - this.Height;
@@ -200,18 +200,18 @@ namespace SpeedBall
 			MainWindow.timeCheckSpeed.Interval = TimeSpan.FromMilliseconds(3000.0);
 			MainWindow.timeCheckSpeed.Tick += new EventHandler(this.TimeCheckSpeed_Tick);
 			LogHelper.WriteLog("RegisterWindowMessage NetworkSpeed WM_NETSPEED = " + MainWindow.WM_NETSPEED.ToString());
-			this.hidetimer.Interval = TimeSpan.FromMilliseconds((double)ConfigFacade.BALL_LEAVE_TIE_SIDE_TIME);
+			this.hidetimer.Interval = TimeSpan.FromMilliseconds(ConfigFacade.BALL_LEAVE_TIE_SIDE_TIME);
 			this.hidetimer.Tick += new EventHandler(Hidetimer_Tick);
 			double primaryScreenWidth = SystemParameters.PrimaryScreenWidth;
 			double primaryScreenHeight = SystemParameters.PrimaryScreenHeight;
 			// The default start spot is flush with the right docking line and one window height
 			// below the top.
-			base.Left = primaryScreenWidth - this.Width + 60.0;
+			base.Left = primaryScreenWidth - this.Width + OFFSET_RIGHT;
 			base.Top = this.Height;
 			// Tag 1 means one pending click; MouseDBClick reads 2 as a double click.
 			dbClickTimer.Tag = 1;
 			// A second click must arrive within 200 ms, otherwise the single-click action runs.
-			this.dbClickTimer.Interval = TimeSpan.FromMilliseconds(200.0);
+			this.dbClickTimer.Interval = TimeSpan.FromMilliseconds(TIME_MAX_DOUBLE);
 			this.dbClickTimer.Tick += new EventHandler(MouseDBClick);
 			// Full-screen check every 500 ms; CheckFullScreen also counts these ticks to pace
 			// garbage collection.
@@ -270,13 +270,13 @@ namespace SpeedBall
 				WndHelper.InsertToDesktop(this);
 			}
 			WindowsHelper.ChangeWindowMessageFilter(18257u, 1u);
-			WindowsHelper.ChangeWindowMessageFilter(18258u, 1u);
+			WindowsHelper.ChangeWindowMessageFilter(App.WM_SHOWSEARCH, 1u);
 			LogHelper.WriteLog("start win load");
 			this.innert_state = AppContext.GetInstance().InnerState;
 			this.current_skin = EmSkin.Normal;
 			System.Drawing.Rectangle bounds = System.Windows.Forms.Screen.PrimaryScreen.Bounds;
-			this.CurrentVerticalResolution = (double)bounds.Height;
-			this.CurrentHorizonalResolution = (double)bounds.Width;
+			this.CurrentVerticalResolution = bounds.Height;
+			this.CurrentHorizonalResolution = bounds.Width;
 			this.sbExtPop = (this.Resources["Storyboard_ExtPop"] as Storyboard);
 			this.sbShrPop = (this.Resources["Storyboard_ShrPop"] as Storyboard);
 			this.sbTieTop = (this.Resources["Storyboard_TieTop"] as Storyboard);
@@ -316,22 +316,16 @@ namespace SpeedBall
 			{
 				// Saved coordinates can be negative; they are mirrored to positive values before
 				// use.
-				base.Left = (double)((appContext.X >= 0) ? appContext.X : (-appContext.X));
-				base.Top = (double)((appContext.Y >= 0) ? appContext.Y : (-appContext.Y));
+				base.Left = (appContext.X >= 0) ? appContext.X : -appContext.X;
+				base.Top = (appContext.Y >= 0) ? appContext.Y : -appContext.Y;
 				double primaryScreenWidth = SystemParameters.PrimaryScreenWidth;
 				double primaryScreenHeight = SystemParameters.PrimaryScreenHeight;
 				// The centre of the window must lie strictly inside the primary screen for the
 				// saved position to be kept.
-				double num = this.Left + this.Width / 2.0;
-				double num2 = this.Top + this.Height / 2.0;
-				LogHelper.WriteLog(string.Format("curr loc x:{0} y:{1} W:{2} H:{3}", new object[]
-				{
-					appContext.X,
-					appContext.Y,
-					primaryScreenWidth,
-					primaryScreenHeight
-				}));
-				if (0.0 < num && num < primaryScreenWidth && 0.0 < num2 && num2 < primaryScreenHeight)
+				double centerX = this.Left + this.Width / 2.0;
+				double centerY = this.Top + this.Height / 2.0;
+				LogHelper.WriteLog(string.Format("curr loc x:{0} y:{1} W:{2} H:{3}", appContext.X, appContext.Y, primaryScreenWidth, primaryScreenHeight));
+				if (0.0 < centerX && centerX < primaryScreenWidth && 0.0 < centerY && centerY < primaryScreenHeight)
 				{
 					posValidate = true;
 				}
@@ -384,13 +378,11 @@ namespace SpeedBall
 			// composition.
 			InputMethod.Current.ImeState = InputMethodState.Off;
 			InputMethod.Current.ImeConversionMode = ImeConversionModeValues.NoConversion;
-			System.Globalization.CultureInfo currentInputLanguage = InputLanguageManager.Current.CurrentInputLanguage;
 			InputMethod.SetIsInputMethodEnabled(this, false);
 			this.TryShowMentorWindow();
-			Action action = new Action(this.Load_Event_UI_Base);
-			// Runs at ApplicationIdle so the game setting and preload work start after the window
+						// Runs at ApplicationIdle so the game setting and preload work start after the window
 			// is drawn.
-			base.Dispatcher.BeginInvoke(action, DispatcherPriority.ApplicationIdle);
+			base.Dispatcher.BeginInvoke(new Action(this.Load_Event_UI_Base), DispatcherPriority.ApplicationIdle);
 			MainWindow.ShowTextSearchView_StartupParam();
 			// Tips are shown only when the ball starts undocked.
 			if (this.current_Mode == EmBallMode.Normal)
@@ -402,8 +394,8 @@ namespace SpeedBall
 		private void LoadWTextSearch()
 		{
 			WTextSearchView view = GetTextSearchView();
-			view.Left = (double)appContext.WidgetX;
-			view.Top = (double)appContext.WidgetY;
+			view.Left = appContext.WidgetX;
+			view.Top = appContext.WidgetY;
 			ShowTextSearchView();
 		}
 
@@ -447,18 +439,18 @@ namespace SpeedBall
 		public void Load_Event_UI_PreloadUrl()
 		{
 			List<ItemInfo> list = new List<ItemInfo>();
-			string text = null;
+			string webextParam = null;
 			list.AddRange(FavManager.GetIntance().GetDisplayList());
-			foreach (ItemInfo current in list)
+			foreach (ItemInfo item in list)
 			{
-				if (current.Category == "p_webext")
+				if (item.Category == "p_webext")
 				{
-					text = current.Param;
+					webextParam = item.Param;
 					break;
 				}
 			}
 			// The search page is preloaded only if a "p_webext" item exists in the display list.
-			if (text == null)
+			if (webextParam == null)
 			{
 				return;
 			}
@@ -501,31 +493,29 @@ namespace SpeedBall
 		{
 			// 1 when the stored resolution was landscape. The ScreenOrientation values are 0 and 1
 			// so this can be compared directly with the current orientation.
-			int num = (MainWindow.mainWindow.CurrentHorizonalResolution > MainWindow.mainWindow.CurrentVerticalResolution) ? 1 : 0;
+			int storedOrientation = (MainWindow.mainWindow.CurrentHorizonalResolution > MainWindow.mainWindow.CurrentVerticalResolution) ? 1 : 0;
 			MainWindow.ScreenOrientation screenOrientation = (SystemParameters.PrimaryScreenWidth > SystemParameters.PrimaryScreenHeight) ? MainWindow.ScreenOrientation.landscape : MainWindow.ScreenOrientation.portrait;
-			double num2 = SystemParameters.PrimaryScreenWidth / SystemParameters.PrimaryScreenHeight;
-			if (num != (int)screenOrientation)
+			if (storedOrientation != (int)screenOrientation)
 			{
 				// When the orientation flips, the position is kept as a fraction of the screen.
 				// Example: Left 1000 on a 1920 wide screen is 0.52; on a new 1080 wide screen Left
 				// becomes about 562.
-				double num3 = MainWindow.mainWindow.Left / MainWindow.mainWindow.CurrentHorizonalResolution;
-				double num4 = MainWindow.mainWindow.Top / MainWindow.mainWindow.CurrentVerticalResolution;
-				MainWindow.mainWindow.Left = SystemParameters.PrimaryScreenWidth * num3;
-				MainWindow.mainWindow.Top = SystemParameters.PrimaryScreenHeight * num4;
+				double leftRatio = MainWindow.mainWindow.Left / MainWindow.mainWindow.CurrentHorizonalResolution;
+				double topRatio = MainWindow.mainWindow.Top / MainWindow.mainWindow.CurrentVerticalResolution;
+				MainWindow.mainWindow.Left = SystemParameters.PrimaryScreenWidth * leftRatio;
+				MainWindow.mainWindow.Top = SystemParameters.PrimaryScreenHeight * topRatio;
 				this.TryRecoverTiePosition();
 			}
 			else
 			{
-				double num5 = MainWindow.mainWindow.Left / MainWindow.mainWindow.CurrentHorizonalResolution;
-				double num6 = MainWindow.mainWindow.Top / MainWindow.mainWindow.CurrentVerticalResolution;
+				double leftRatio = MainWindow.mainWindow.Left / MainWindow.mainWindow.CurrentHorizonalResolution;
+				double topRatio = MainWindow.mainWindow.Top / MainWindow.mainWindow.CurrentVerticalResolution;
 				// A fraction above 1 means the window was placed beyond the old screen. It is then
 				// snapped to the edge of its tie mode, or to the default spot, instead of being
 				// scaled.
-				if (num5 > 1.0 || num6 > 1.0)
+				if (leftRatio > 1.0 || topRatio > 1.0)
 				{
 					double primaryScreenWidth = SystemParameters.PrimaryScreenWidth;
-					double primaryScreenHeight = SystemParameters.PrimaryScreenHeight;
 					if (MainWindow.mainWindow.current_Mode == EmBallMode.Tie_Left)
 					{
 						MainWindow.mainWindow.Left = this.FLAG_RANGE_LEFT;
@@ -547,8 +537,8 @@ namespace SpeedBall
 				}
 				else
 				{
-					MainWindow.mainWindow.Left = SystemParameters.PrimaryScreenWidth * num5;
-					MainWindow.mainWindow.Top = SystemParameters.PrimaryScreenHeight * num6;
+					MainWindow.mainWindow.Left = SystemParameters.PrimaryScreenWidth * leftRatio;
+					MainWindow.mainWindow.Top = SystemParameters.PrimaryScreenHeight * topRatio;
 					LogHelper.WriteLog($"change to3 x:{MainWindow.mainWindow.Left} y:{MainWindow.mainWindow.Top} ");
 					this.TryRecoverTiePosition();
 				}
@@ -654,7 +644,7 @@ namespace SpeedBall
 						// Private message asking to open the search view. The flag is set before
 						// posting because ShowTextSearchView_StartupParam does nothing unless it
 						// is true.
-						if (msg == 18258)
+						if (msg == App.WM_SHOWSEARCH)
 						{
 							AppContext.GetInstance().StartupByParamSearch = true;
 							System.Windows.Application.Current.Dispatcher.BeginInvoke(MainWindow.DelegateOnShowTextSearchView);
@@ -666,10 +656,7 @@ namespace SpeedBall
 							if (msg == 6)
 							{
 								int n = wParam.ToInt32() & 65535;
-								System.Windows.Application.Current.Dispatcher.BeginInvoke(MainWindow.DelegateOnActiveMsg, new object[]
-								{
-									n
-								});
+								System.Windows.Application.Current.Dispatcher.BeginInvoke(MainWindow.DelegateOnActiveMsg, n);
 							}
 							else
 							{
@@ -729,40 +716,40 @@ namespace SpeedBall
 
 		private void AccClear_OnCleanComplate(EmAccelerater emace, ulong result)
 		{
-			long num = (long)result;
+			long size = (long)result;
 			string str = string.Empty;
-			if (num > 1073741824L)
+			if (size > 1073741824L)
 			{
-				str = (num / 1073741824L).ToString() + "GB";
+				str = (size / 1073741824L).ToString() + "GB";
 			}
 			else
 			{
-				if (num > 1048576L)
+				if (size > 1048576L)
 				{
-					str = (num / 1048576L).ToString() + "MB";
+					str = (size / 1048576L).ToString() + "MB";
 				}
 				else
 				{
-					if (num > 1024L)
+					if (size > 1024L)
 					{
-						str = (num / 1024L).ToString() + "KB";
+						str = (size / 1024L).ToString() + "KB";
 					}
 					else
 					{
-						if (num <= 0L)
+						if (size <= 0L)
 						{
 							str = new Random().Next(300, 999).ToString() + "KB";
 						}
 						else
 						{
-							str = num.ToString() + " B";
+							str = size.ToString() + " B";
 						}
 					}
 				}
 			}
 			this.flashM_0.Text = str.Substring(0, str.Length - 2);
 			this.flashM_1.Text = str.Substring(str.Length - 2, 2);
-			LogHelper.Debug($"[{Thread.CurrentThread.ManagedThreadId}]Clear Over {num} {str}");
+			LogHelper.Debug($"[{Thread.CurrentThread.ManagedThreadId}]Clear Over {size} {str}");
 		}
 
 		internal void SetTopMostMode(bool topmost)
@@ -772,7 +759,6 @@ namespace SpeedBall
 				WndHelper.UnInsertToDesktop(this);
 				AppContext.GetInstance().IsBallTopMost = true;
 				base.Topmost = true;
-				var handle = new System.Windows.Interop.WindowInteropHelper(this).Handle;
 			}
 			else
 			{
@@ -877,8 +863,7 @@ namespace SpeedBall
 		private void OnChannelStateChangedEvent(bool state)
 		{
 			LogHelper.WriteLog("OnChannelStateChangedEvent " + state.ToString());
-			Action action = new Action(this.OnChannelStateChangedEvent_UI);
-			base.Dispatcher.BeginInvoke(action, DispatcherPriority.ApplicationIdle);
+			base.Dispatcher.BeginInvoke(new Action(this.OnChannelStateChangedEvent_UI), DispatcherPriority.ApplicationIdle);
 		}
 
         private void OnChannelStateChangedEvent_UI()
@@ -893,8 +878,8 @@ namespace SpeedBall
         private Storyboard LoadExtAnimatByPop()
         {
             int count = AppContext.GetInstance().PopButtons.Count;
-            double num = 50.0;
-            double num2 = 45.0;
+            double radius = 50.0;
+            double angleStep = 45.0;
             List<Button> list = new List<Button>
 			{
 				this.btnPop1,
@@ -904,9 +889,9 @@ namespace SpeedBall
 				this.btnPop5,
 				this.btnPop6
             };
-			foreach (Button current in list)
+			foreach (Button button in list)
 			{
-				TransformGroup transformGroup = current.RenderTransform as TransformGroup;
+				TransformGroup transformGroup = button.RenderTransform as TransformGroup;
 				if (transformGroup != null)
 				{
 					// Children[3] must be the TranslateTransform, as in the XAML TransformGroup.
@@ -919,13 +904,13 @@ namespace SpeedBall
 						translateTransform.Y = 0.0;
 						// Every button is reset to the centre and made invisible first, so buttons
 						// beyond the current count stay hidden.
-						current.Opacity = 0.0;
+						button.Opacity = 0.0;
 					}
 				}
 			}
 			// Start angle of the fan. Buttons are spread 45 degrees apart and centred on 0.
 			// Example with 4 buttons: -67.5, -22.5, 22.5 and 67.5 degrees.
-			double num3 = -((double)(count - 1)) * num2 / 2.0;
+			double startAngle = -(count - 1) * angleStep / 2.0;
 			KeySpline keySpline = new KeySpline(0.52, 0.95, 0.86, 1.0);
 			Storyboard storyboard = new Storyboard();
 			// Never more than the six buttons defined in the XAML, even if PopButtons holds more.
@@ -933,11 +918,11 @@ namespace SpeedBall
 			{
 				Button button = list[i];
 				ItemInfo itemInfo = AppContext.GetInstance().PopButtons[i];
-				double d = num3 + (double)i * num2;
+				double angle = startAngle + i * angleStep;
 				// Position on a circle of radius 50. At -67.5 degrees this gives X ≈ 19.1 and Y ≈
 				// -46.2.
-				double num4 = Math.Cos(d * 3.1415926535897931 / 180.0) * num;
-				double num5 = Math.Sin(d * 3.1415926535897931 / 180.0) * num;
+				double x = Math.Cos(angle * Math.PI / 180.0) * radius;
+				double y = Math.Sin(angle * Math.PI / 180.0) * radius;
 				button.Visibility = Visibility.Visible;
 				// An empty title leaves the previous tooltip on the button.
 				if (itemInfo.Title.Length > 0)
@@ -967,19 +952,19 @@ namespace SpeedBall
 				storyboard.Children.Add(doubleAnimationUsingKeyFrames);
 				SplineDoubleKeyFrame splineDoubleKeyFrame = new SplineDoubleKeyFrame();
 				splineDoubleKeyFrame.KeyTime = KeyTime.FromTimeSpan(TimeSpan.FromSeconds(0.3));
-				splineDoubleKeyFrame.Value = num4;
+				splineDoubleKeyFrame.Value = x;
 				splineDoubleKeyFrame.KeySpline = keySpline;
 				doubleAnimationUsingKeyFrames.KeyFrames.Add(splineDoubleKeyFrame);
-				Storyboard.SetTargetProperty(doubleAnimationUsingKeyFrames, new PropertyPath("(UIElement.RenderTransform).(TransformGroup.Children)[3].(TranslateTransform.X)", new object[0]));
+				Storyboard.SetTargetProperty(doubleAnimationUsingKeyFrames, new PropertyPath("(UIElement.RenderTransform).(TransformGroup.Children)[3].(TranslateTransform.X)"));
 				Storyboard.SetTarget(doubleAnimationUsingKeyFrames, button);
 				doubleAnimationUsingKeyFrames = new DoubleAnimationUsingKeyFrames();
 				storyboard.Children.Add(doubleAnimationUsingKeyFrames);
 				splineDoubleKeyFrame = new SplineDoubleKeyFrame();
 				splineDoubleKeyFrame.KeyTime = KeyTime.FromTimeSpan(TimeSpan.FromSeconds(0.3));
-				splineDoubleKeyFrame.Value = num5;
+				splineDoubleKeyFrame.Value = y;
 				splineDoubleKeyFrame.KeySpline = keySpline;
 				doubleAnimationUsingKeyFrames.KeyFrames.Add(splineDoubleKeyFrame);
-				Storyboard.SetTargetProperty(doubleAnimationUsingKeyFrames, new PropertyPath("(UIElement.RenderTransform).(TransformGroup.Children)[3].(TranslateTransform.Y)", new object[0]));
+				Storyboard.SetTargetProperty(doubleAnimationUsingKeyFrames, new PropertyPath("(UIElement.RenderTransform).(TransformGroup.Children)[3].(TranslateTransform.Y)"));
 				Storyboard.SetTarget(doubleAnimationUsingKeyFrames, button);
 				doubleAnimationUsingKeyFrames = new DoubleAnimationUsingKeyFrames();
 				storyboard.Children.Add(doubleAnimationUsingKeyFrames);
@@ -988,7 +973,7 @@ namespace SpeedBall
 				splineDoubleKeyFrame.Value = 1.0;
 				splineDoubleKeyFrame.KeySpline = keySpline;
 				doubleAnimationUsingKeyFrames.KeyFrames.Add(splineDoubleKeyFrame);
-				Storyboard.SetTargetProperty(doubleAnimationUsingKeyFrames, new PropertyPath("(UIElement.Opacity)", new object[0]));
+				Storyboard.SetTargetProperty(doubleAnimationUsingKeyFrames, new PropertyPath("(UIElement.Opacity)"));
 				Storyboard.SetTarget(doubleAnimationUsingKeyFrames, button);
 			}
 			return storyboard;
@@ -997,7 +982,6 @@ namespace SpeedBall
 		private Storyboard LoadShrAnimatByPop()
 		{
 			int count = AppContext.GetInstance().PopButtons.Count;
-			double num = 45.0;
 			List<Button> list = new List<Button>
 			{
 				this.btnPop1,
@@ -1009,31 +993,19 @@ namespace SpeedBall
 			};
 			// The shrink storyboard moves every button back to offset 0 and fades it to opacity 0
 			// over 0.3 s.
-			double num2 = -((double)(count - 1)) * num / 2.0;
 			KeySpline keySpline = new KeySpline(0.52, 0.95, 0.86, 1.0);
 			Storyboard storyboard = new Storyboard();
 			for (int i = 0; i < count && i < list.Count; i++)
 			{
-				double d = 0.0;
-				double d2 = 0.0;
 				Button button = list[i];
 				DoubleAnimationUsingKeyFrames doubleAnimationUsingKeyFrames = new DoubleAnimationUsingKeyFrames();
 				storyboard.Children.Add(doubleAnimationUsingKeyFrames);
 				SplineDoubleKeyFrame splineDoubleKeyFrame = new SplineDoubleKeyFrame();
 				splineDoubleKeyFrame.KeyTime = KeyTime.FromTimeSpan(TimeSpan.FromSeconds(0.3));
-				splineDoubleKeyFrame.Value = d;
+				splineDoubleKeyFrame.Value = 0.0;
 				splineDoubleKeyFrame.KeySpline = keySpline;
 				doubleAnimationUsingKeyFrames.KeyFrames.Add(splineDoubleKeyFrame);
-				Storyboard.SetTargetProperty(doubleAnimationUsingKeyFrames, new PropertyPath("(UIElement.RenderTransform).(TransformGroup.Children)[3].(TranslateTransform.X)", new object[0]));
-				Storyboard.SetTarget(doubleAnimationUsingKeyFrames, button);
-				doubleAnimationUsingKeyFrames = new DoubleAnimationUsingKeyFrames();
-				storyboard.Children.Add(doubleAnimationUsingKeyFrames);
-				splineDoubleKeyFrame = new SplineDoubleKeyFrame();
-				splineDoubleKeyFrame.KeyTime = KeyTime.FromTimeSpan(TimeSpan.FromSeconds(0.3));
-				splineDoubleKeyFrame.Value = d2;
-				splineDoubleKeyFrame.KeySpline = keySpline;
-				doubleAnimationUsingKeyFrames.KeyFrames.Add(splineDoubleKeyFrame);
-				Storyboard.SetTargetProperty(doubleAnimationUsingKeyFrames, new PropertyPath("(UIElement.RenderTransform).(TransformGroup.Children)[3].(TranslateTransform.Y)", new object[0]));
+				Storyboard.SetTargetProperty(doubleAnimationUsingKeyFrames, new PropertyPath("(UIElement.RenderTransform).(TransformGroup.Children)[3].(TranslateTransform.X)"));
 				Storyboard.SetTarget(doubleAnimationUsingKeyFrames, button);
 				doubleAnimationUsingKeyFrames = new DoubleAnimationUsingKeyFrames();
 				storyboard.Children.Add(doubleAnimationUsingKeyFrames);
@@ -1042,7 +1014,16 @@ namespace SpeedBall
 				splineDoubleKeyFrame.Value = 0.0;
 				splineDoubleKeyFrame.KeySpline = keySpline;
 				doubleAnimationUsingKeyFrames.KeyFrames.Add(splineDoubleKeyFrame);
-				Storyboard.SetTargetProperty(doubleAnimationUsingKeyFrames, new PropertyPath("(UIElement.Opacity)", new object[0]));
+				Storyboard.SetTargetProperty(doubleAnimationUsingKeyFrames, new PropertyPath("(UIElement.RenderTransform).(TransformGroup.Children)[3].(TranslateTransform.Y)"));
+				Storyboard.SetTarget(doubleAnimationUsingKeyFrames, button);
+				doubleAnimationUsingKeyFrames = new DoubleAnimationUsingKeyFrames();
+				storyboard.Children.Add(doubleAnimationUsingKeyFrames);
+				splineDoubleKeyFrame = new SplineDoubleKeyFrame();
+				splineDoubleKeyFrame.KeyTime = KeyTime.FromTimeSpan(TimeSpan.FromSeconds(0.3));
+				splineDoubleKeyFrame.Value = 0.0;
+				splineDoubleKeyFrame.KeySpline = keySpline;
+				doubleAnimationUsingKeyFrames.KeyFrames.Add(splineDoubleKeyFrame);
+				Storyboard.SetTargetProperty(doubleAnimationUsingKeyFrames, new PropertyPath("(UIElement.Opacity)"));
 				Storyboard.SetTarget(doubleAnimationUsingKeyFrames, button);
 			}
 			return storyboard;
@@ -1055,17 +1036,16 @@ namespace SpeedBall
 			// it.
 			for (int i = 0; i < 30; i++)
 			{
-				string text = "pack://application:,,,/SkinImage/lva/Sound_0" + string.Format("{0:00}", i) + ".png";
-				new Uri(text, UriKind.RelativeOrAbsolute);
+				string frameUri = "pack://application:,,,/SkinImage/lva/Sound_0" + string.Format("{0:00}", i) + ".png";
 				ObjectAnimationUsingKeyFrames objectAnimationUsingKeyFrames = new ObjectAnimationUsingKeyFrames();
 				ImageBrush imageBrush = new ImageBrush();
-				System.Windows.Media.Imaging.BitmapImage imageSource = new System.Windows.Media.Imaging.BitmapImage(new Uri(text));
+				System.Windows.Media.Imaging.BitmapImage imageSource = new System.Windows.Media.Imaging.BitmapImage(new Uri(frameUri));
 				imageBrush.ImageSource = imageSource;
 				DiscreteObjectKeyFrame discreteObjectKeyFrame = new DiscreteObjectKeyFrame();
-				discreteObjectKeyFrame.KeyTime = KeyTime.FromTimeSpan(TimeSpan.FromMilliseconds((double)(i * 40)));
+				discreteObjectKeyFrame.KeyTime = KeyTime.FromTimeSpan(TimeSpan.FromMilliseconds(i * 40));
 				discreteObjectKeyFrame.Value = imageBrush;
 				objectAnimationUsingKeyFrames.KeyFrames.Add(discreteObjectKeyFrame);
-				Storyboard.SetTargetProperty(objectAnimationUsingKeyFrames, new PropertyPath("(Rectangle.Fill)", new object[0]));
+				Storyboard.SetTargetProperty(objectAnimationUsingKeyFrames, new PropertyPath("(Rectangle.Fill)"));
 				Storyboard.SetTarget(objectAnimationUsingKeyFrames, this.AnimatWave);
 				this.sbWaveAnimat.Children.Add(objectAnimationUsingKeyFrames);
 				this.sbWaveAnimat.RepeatBehavior = RepeatBehavior.Forever;
@@ -1082,17 +1062,16 @@ namespace SpeedBall
 			// 85 frames 40 ms apart, about 3.4 s.
 			for (int i = 0; i <= 84; i++)
 			{
-				string text = "pack://application:,,,/SkinImage/rocket/rocket-2x_" + string.Format("{0:000}", i) + ".png";
-				new Uri(text, UriKind.RelativeOrAbsolute);
+				string frameUri = "pack://application:,,,/SkinImage/rocket/rocket-2x_" + string.Format("{0:000}", i) + ".png";
 				ObjectAnimationUsingKeyFrames objectAnimationUsingKeyFrames = new ObjectAnimationUsingKeyFrames();
 				ImageBrush imageBrush = new ImageBrush();
-				System.Windows.Media.Imaging.BitmapImage imageSource = new System.Windows.Media.Imaging.BitmapImage(new Uri(text));
+				System.Windows.Media.Imaging.BitmapImage imageSource = new System.Windows.Media.Imaging.BitmapImage(new Uri(frameUri));
 				imageBrush.ImageSource = imageSource;
 				DiscreteObjectKeyFrame discreteObjectKeyFrame = new DiscreteObjectKeyFrame();
-				discreteObjectKeyFrame.KeyTime = KeyTime.FromTimeSpan(TimeSpan.FromMilliseconds((double)(i * 40)));
+				discreteObjectKeyFrame.KeyTime = KeyTime.FromTimeSpan(TimeSpan.FromMilliseconds(i * 40));
 				discreteObjectKeyFrame.Value = imageBrush;
 				objectAnimationUsingKeyFrames.KeyFrames.Add(discreteObjectKeyFrame);
-				Storyboard.SetTargetProperty(objectAnimationUsingKeyFrames, new PropertyPath("(Rectangle.Fill)", new object[0]));
+				Storyboard.SetTargetProperty(objectAnimationUsingKeyFrames, new PropertyPath("(Rectangle.Fill)"));
 				Storyboard.SetTarget(objectAnimationUsingKeyFrames, this.AnimatAcceRocket);
 				this.sbRocketRapid.Children.Add(objectAnimationUsingKeyFrames);
 			}
@@ -1102,7 +1081,6 @@ namespace SpeedBall
 		{
 			this.sbAccTrun.Completed += new EventHandler(this.SbAccTrun_Completed);
 			KeySpline keySpline = new KeySpline(0.52, 0.95, 0.86, 1.0);
-			double num = 0.0;
 			// 101 frames 40 ms apart play for about 4 s. The ring, text and wing tracks below are
 			// timed against that.
 			for (int i = 0; i <= 100; i++)
@@ -1112,15 +1090,15 @@ namespace SpeedBall
 				System.Windows.Media.Imaging.BitmapImage imageSource = new System.Windows.Media.Imaging.BitmapImage(new Uri("pack://application:,,,/SkinImage/Acc/Acc_" + string.Format("{0:0000}", i) + ".png", UriKind.RelativeOrAbsolute));
 				imageBrush.ImageSource = imageSource;
 				DiscreteObjectKeyFrame discreteObjectKeyFrame = new DiscreteObjectKeyFrame();
-				discreteObjectKeyFrame.KeyTime = KeyTime.FromTimeSpan(TimeSpan.FromMilliseconds(num + (double)(i * 40)));
+				discreteObjectKeyFrame.KeyTime = KeyTime.FromTimeSpan(TimeSpan.FromMilliseconds(i * 40));
 				discreteObjectKeyFrame.Value = imageBrush;
 				objectAnimationUsingKeyFrames.KeyFrames.Add(discreteObjectKeyFrame);
-				Storyboard.SetTargetProperty(objectAnimationUsingKeyFrames, new PropertyPath("(Rectangle.Fill)", new object[0]));
+				Storyboard.SetTargetProperty(objectAnimationUsingKeyFrames, new PropertyPath("(Rectangle.Fill)"));
 				Storyboard.SetTarget(objectAnimationUsingKeyFrames, this.AnimatAcce_new);
 				this.sbAccTrun.Children.Add(objectAnimationUsingKeyFrames);
 			}
 			DoubleAnimationUsingKeyFrames doubleAnimationUsingKeyFrames = new DoubleAnimationUsingKeyFrames();
-			Storyboard.SetTargetProperty(doubleAnimationUsingKeyFrames, new PropertyPath("(UIElement.RenderTransform).(TranslateTransform.X)", new object[0]));
+			Storyboard.SetTargetProperty(doubleAnimationUsingKeyFrames, new PropertyPath("(UIElement.RenderTransform).(TranslateTransform.X)"));
 			Storyboard.SetTarget(doubleAnimationUsingKeyFrames, this.leftwing);
 			this.sbAccTrun.Children.Add(doubleAnimationUsingKeyFrames);
 			SplineDoubleKeyFrame splineDoubleKeyFrame = new SplineDoubleKeyFrame();
@@ -1141,7 +1119,7 @@ namespace SpeedBall
 			splineDoubleKeyFrame.KeySpline = keySpline;
 			doubleAnimationUsingKeyFrames.KeyFrames.Add(splineDoubleKeyFrame);
 			DoubleAnimationUsingKeyFrames doubleAnimationUsingKeyFrames2 = new DoubleAnimationUsingKeyFrames();
-			Storyboard.SetTargetProperty(doubleAnimationUsingKeyFrames2, new PropertyPath("(FrameworkElement.Width)", new object[0]));
+			Storyboard.SetTargetProperty(doubleAnimationUsingKeyFrames2, new PropertyPath("(FrameworkElement.Width)"));
 			Storyboard.SetTarget(doubleAnimationUsingKeyFrames2, this.leftwing);
 			this.sbAccTrun.Children.Add(doubleAnimationUsingKeyFrames2);
 			splineDoubleKeyFrame = new SplineDoubleKeyFrame();
@@ -1159,7 +1137,7 @@ namespace SpeedBall
 			splineDoubleKeyFrame.KeySpline = keySpline;
 			doubleAnimationUsingKeyFrames2.KeyFrames.Add(splineDoubleKeyFrame);
 			DoubleAnimationUsingKeyFrames doubleAnimationUsingKeyFrames3 = new DoubleAnimationUsingKeyFrames();
-			Storyboard.SetTargetProperty(doubleAnimationUsingKeyFrames3, new PropertyPath("Percent", new object[0]));
+			Storyboard.SetTargetProperty(doubleAnimationUsingKeyFrames3, new PropertyPath("Percent"));
 			Storyboard.SetTarget(doubleAnimationUsingKeyFrames3, this.UCctrs1);
 			this.sbAccTrun.Children.Add(doubleAnimationUsingKeyFrames3);
 			SplineDoubleKeyFrame splineDoubleKeyFrame2 = new SplineDoubleKeyFrame();
@@ -1177,7 +1155,7 @@ namespace SpeedBall
 			splineDoubleKeyFrame2.KeySpline = keySpline;
 			doubleAnimationUsingKeyFrames3.KeyFrames.Add(splineDoubleKeyFrame2);
 			DoubleAnimationUsingKeyFrames doubleAnimationUsingKeyFrames4 = new DoubleAnimationUsingKeyFrames();
-			Storyboard.SetTargetProperty(doubleAnimationUsingKeyFrames4, new PropertyPath("(UIElement.Opacity)", new object[0]));
+			Storyboard.SetTargetProperty(doubleAnimationUsingKeyFrames4, new PropertyPath("(UIElement.Opacity)"));
 			Storyboard.SetTarget(doubleAnimationUsingKeyFrames4, this.UCctrs1);
 			this.sbAccTrun.Children.Add(doubleAnimationUsingKeyFrames4);
 			DiscreteDoubleKeyFrame discreteDoubleKeyFrame2 = new DiscreteDoubleKeyFrame();
@@ -1197,7 +1175,7 @@ namespace SpeedBall
 			splineDoubleKeyFrame2.Value = 1.0;
 			doubleAnimationUsingKeyFrames4.KeyFrames.Add(splineDoubleKeyFrame2);
 			DoubleAnimationUsingKeyFrames doubleAnimationUsingKeyFrames5 = new DoubleAnimationUsingKeyFrames();
-			Storyboard.SetTargetProperty(doubleAnimationUsingKeyFrames5, new PropertyPath("(UIElement.RenderTransform).(TransformGroup.Children)[0].(ScaleTransform.ScaleX)", new object[0]));
+			Storyboard.SetTargetProperty(doubleAnimationUsingKeyFrames5, new PropertyPath("(UIElement.RenderTransform).(TransformGroup.Children)[0].(ScaleTransform.ScaleX)"));
 			Storyboard.SetTarget(doubleAnimationUsingKeyFrames5, this.spdisplay);
 			this.sbAccTrun.Children.Add(doubleAnimationUsingKeyFrames5);
 			DiscreteDoubleKeyFrame discreteDoubleKeyFrame3 = new DiscreteDoubleKeyFrame();
@@ -1215,14 +1193,14 @@ namespace SpeedBall
 			doubleAnimationUsingKeyFrames5.KeyFrames.Add(splineDoubleKeyFrame3);
 			doubleAnimationUsingKeyFrames5.KeyFrames.Add(discreteDoubleKeyFrame4);
 			DoubleAnimationUsingKeyFrames doubleAnimationUsingKeyFrames6 = new DoubleAnimationUsingKeyFrames();
-			Storyboard.SetTargetProperty(doubleAnimationUsingKeyFrames6, new PropertyPath("(UIElement.RenderTransform).(TransformGroup.Children)[0].(ScaleTransform.ScaleY)", new object[0]));
+			Storyboard.SetTargetProperty(doubleAnimationUsingKeyFrames6, new PropertyPath("(UIElement.RenderTransform).(TransformGroup.Children)[0].(ScaleTransform.ScaleY)"));
 			Storyboard.SetTarget(doubleAnimationUsingKeyFrames6, this.spdisplay);
 			this.sbAccTrun.Children.Add(doubleAnimationUsingKeyFrames6);
 			doubleAnimationUsingKeyFrames6.KeyFrames.Add(discreteDoubleKeyFrame3);
 			doubleAnimationUsingKeyFrames6.KeyFrames.Add(splineDoubleKeyFrame3);
 			doubleAnimationUsingKeyFrames6.KeyFrames.Add(discreteDoubleKeyFrame4);
 			DoubleAnimationUsingKeyFrames doubleAnimationUsingKeyFrames7 = new DoubleAnimationUsingKeyFrames();
-			Storyboard.SetTargetProperty(doubleAnimationUsingKeyFrames7, new PropertyPath("(UIElement.RenderTransform).(TransformGroup.Children)[3].(TranslateTransform.Y)", new object[0]));
+			Storyboard.SetTargetProperty(doubleAnimationUsingKeyFrames7, new PropertyPath("(UIElement.RenderTransform).(TransformGroup.Children)[3].(TranslateTransform.Y)"));
 			Storyboard.SetTarget(doubleAnimationUsingKeyFrames7, this.spdisplay);
 			this.sbAccTrun.Children.Add(doubleAnimationUsingKeyFrames7);
 			discreteDoubleKeyFrame3 = new DiscreteDoubleKeyFrame();
@@ -1235,7 +1213,7 @@ namespace SpeedBall
 			splineDoubleKeyFrame3.KeySpline = keySpline;
 			doubleAnimationUsingKeyFrames7.KeyFrames.Add(splineDoubleKeyFrame3);
 			DoubleAnimationUsingKeyFrames doubleAnimationUsingKeyFrames8 = new DoubleAnimationUsingKeyFrames();
-			Storyboard.SetTargetProperty(doubleAnimationUsingKeyFrames8, new PropertyPath("(UIElement.Opacity)", new object[0]));
+			Storyboard.SetTargetProperty(doubleAnimationUsingKeyFrames8, new PropertyPath("(UIElement.Opacity)"));
 			Storyboard.SetTarget(doubleAnimationUsingKeyFrames8, this.spdisplay);
 			this.sbAccTrun.Children.Add(doubleAnimationUsingKeyFrames8);
 			DiscreteDoubleKeyFrame discreteDoubleKeyFrame5 = new DiscreteDoubleKeyFrame();
@@ -1249,7 +1227,7 @@ namespace SpeedBall
 			splineDoubleKeyFrame3.Value = 1.0;
 			doubleAnimationUsingKeyFrames8.KeyFrames.Add(splineDoubleKeyFrame3);
 			DoubleAnimationUsingKeyFrames doubleAnimationUsingKeyFrames9 = new DoubleAnimationUsingKeyFrames();
-			Storyboard.SetTargetProperty(doubleAnimationUsingKeyFrames9, new PropertyPath("(UIElement.RenderTransform).(TranslateTransform.Y)", new object[0]));
+			Storyboard.SetTargetProperty(doubleAnimationUsingKeyFrames9, new PropertyPath("(UIElement.RenderTransform).(TranslateTransform.Y)"));
 			Storyboard.SetTarget(doubleAnimationUsingKeyFrames9, this.flashM);
 			this.sbAccTrun.Children.Add(doubleAnimationUsingKeyFrames9);
 			DiscreteDoubleKeyFrame discreteDoubleKeyFrame6 = new DiscreteDoubleKeyFrame();
@@ -1271,7 +1249,7 @@ namespace SpeedBall
 			splineDoubleKeyFrame4.Value = -10.0;
 			doubleAnimationUsingKeyFrames9.KeyFrames.Add(splineDoubleKeyFrame4);
 			DoubleAnimationUsingKeyFrames doubleAnimationUsingKeyFrames10 = new DoubleAnimationUsingKeyFrames();
-			Storyboard.SetTargetProperty(doubleAnimationUsingKeyFrames10, new PropertyPath("(UIElement.Opacity)", new object[0]));
+			Storyboard.SetTargetProperty(doubleAnimationUsingKeyFrames10, new PropertyPath("(UIElement.Opacity)"));
 			Storyboard.SetTarget(doubleAnimationUsingKeyFrames10, this.flashM);
 			this.sbAccTrun.Children.Add(doubleAnimationUsingKeyFrames10);
 			discreteDoubleKeyFrame6 = new DiscreteDoubleKeyFrame();
@@ -1301,7 +1279,7 @@ namespace SpeedBall
 			this.sbAccTrun.Completed += new EventHandler(this.SbAccTrun_Completed);
 			KeySpline keySpline = new KeySpline(0.52, 0.95, 0.86, 1.0);
 			// Offset of 0.48 ms before the first frame of the older turn sequence.
-			double num = 0.48;
+			double frameOffset = 0.48;
 			for (int i = 0; i <= 55; i++)
 			{
 				ObjectAnimationUsingKeyFrames objectAnimationUsingKeyFrames = new ObjectAnimationUsingKeyFrames();
@@ -1309,15 +1287,15 @@ namespace SpeedBall
 				System.Windows.Media.Imaging.BitmapImage imageSource = new System.Windows.Media.Imaging.BitmapImage(new Uri("pack://application:,,,/SkinImage/turn/turn_" + string.Format("{0:00}", i) + ".png", UriKind.RelativeOrAbsolute));
 				imageBrush.ImageSource = imageSource;
 				DiscreteObjectKeyFrame discreteObjectKeyFrame = new DiscreteObjectKeyFrame();
-				discreteObjectKeyFrame.KeyTime = KeyTime.FromTimeSpan(TimeSpan.FromMilliseconds(num + (double)(i * 40)));
+				discreteObjectKeyFrame.KeyTime = KeyTime.FromTimeSpan(TimeSpan.FromMilliseconds(frameOffset + i * 40));
 				discreteObjectKeyFrame.Value = imageBrush;
 				objectAnimationUsingKeyFrames.KeyFrames.Add(discreteObjectKeyFrame);
-				Storyboard.SetTargetProperty(objectAnimationUsingKeyFrames, new PropertyPath("(Rectangle.Fill)", new object[0]));
+				Storyboard.SetTargetProperty(objectAnimationUsingKeyFrames, new PropertyPath("(Rectangle.Fill)"));
 				Storyboard.SetTarget(objectAnimationUsingKeyFrames, this.AnimatAcce);
 				this.sbAccTrun.Children.Add(objectAnimationUsingKeyFrames);
 			}
 			DoubleAnimationUsingKeyFrames doubleAnimationUsingKeyFrames = new DoubleAnimationUsingKeyFrames();
-			Storyboard.SetTargetProperty(doubleAnimationUsingKeyFrames, new PropertyPath("(UIElement.RenderTransform).(TranslateTransform.X)", new object[0]));
+			Storyboard.SetTargetProperty(doubleAnimationUsingKeyFrames, new PropertyPath("(UIElement.RenderTransform).(TranslateTransform.X)"));
 			Storyboard.SetTarget(doubleAnimationUsingKeyFrames, this.leftwing);
 			this.sbAccTrun.Children.Add(doubleAnimationUsingKeyFrames);
 			SplineDoubleKeyFrame splineDoubleKeyFrame = new SplineDoubleKeyFrame();
@@ -1336,7 +1314,7 @@ namespace SpeedBall
 			splineDoubleKeyFrame.KeySpline = keySpline;
 			doubleAnimationUsingKeyFrames.KeyFrames.Add(splineDoubleKeyFrame);
 			DoubleAnimationUsingKeyFrames doubleAnimationUsingKeyFrames2 = new DoubleAnimationUsingKeyFrames();
-			Storyboard.SetTargetProperty(doubleAnimationUsingKeyFrames2, new PropertyPath("(FrameworkElement.Width)", new object[0]));
+			Storyboard.SetTargetProperty(doubleAnimationUsingKeyFrames2, new PropertyPath("(FrameworkElement.Width)"));
 			Storyboard.SetTarget(doubleAnimationUsingKeyFrames2, this.leftwing);
 			this.sbAccTrun.Children.Add(doubleAnimationUsingKeyFrames2);
 			splineDoubleKeyFrame = new SplineDoubleKeyFrame();
@@ -1354,7 +1332,7 @@ namespace SpeedBall
 			splineDoubleKeyFrame.KeySpline = keySpline;
 			doubleAnimationUsingKeyFrames2.KeyFrames.Add(splineDoubleKeyFrame);
 			DoubleAnimationUsingKeyFrames doubleAnimationUsingKeyFrames3 = new DoubleAnimationUsingKeyFrames();
-			Storyboard.SetTargetProperty(doubleAnimationUsingKeyFrames3, new PropertyPath("(UIElement.RenderTransform).(RotateTransform.Angle)", new object[0]));
+			Storyboard.SetTargetProperty(doubleAnimationUsingKeyFrames3, new PropertyPath("(UIElement.RenderTransform).(RotateTransform.Angle)"));
 			Storyboard.SetTarget(doubleAnimationUsingKeyFrames3, this.UCctrs1);
 			this.sbAccTrun.Children.Add(doubleAnimationUsingKeyFrames3);
 			DiscreteDoubleKeyFrame discreteDoubleKeyFrame = new DiscreteDoubleKeyFrame();
@@ -1366,7 +1344,7 @@ namespace SpeedBall
 			splineDoubleKeyFrame2.Value = -360.0;
 			doubleAnimationUsingKeyFrames3.KeyFrames.Add(splineDoubleKeyFrame2);
 			DoubleAnimationUsingKeyFrames doubleAnimationUsingKeyFrames4 = new DoubleAnimationUsingKeyFrames();
-			Storyboard.SetTargetProperty(doubleAnimationUsingKeyFrames4, new PropertyPath("Percent", new object[0]));
+			Storyboard.SetTargetProperty(doubleAnimationUsingKeyFrames4, new PropertyPath("Percent"));
 			Storyboard.SetTarget(doubleAnimationUsingKeyFrames4, this.UCctrs1);
 			this.sbAccTrun.Children.Add(doubleAnimationUsingKeyFrames4);
 			splineDoubleKeyFrame2 = new SplineDoubleKeyFrame();
@@ -1383,7 +1361,7 @@ namespace SpeedBall
 			splineDoubleKeyFrame2.KeySpline = keySpline;
 			doubleAnimationUsingKeyFrames4.KeyFrames.Add(splineDoubleKeyFrame2);
 			DoubleAnimationUsingKeyFrames doubleAnimationUsingKeyFrames5 = new DoubleAnimationUsingKeyFrames();
-			Storyboard.SetTargetProperty(doubleAnimationUsingKeyFrames5, new PropertyPath("(UIElement.Opacity)", new object[0]));
+			Storyboard.SetTargetProperty(doubleAnimationUsingKeyFrames5, new PropertyPath("(UIElement.Opacity)"));
 			Storyboard.SetTarget(doubleAnimationUsingKeyFrames5, this.UCctrs1);
 			this.sbAccTrun.Children.Add(doubleAnimationUsingKeyFrames5);
 			DiscreteDoubleKeyFrame discreteDoubleKeyFrame2 = new DiscreteDoubleKeyFrame();
@@ -1403,7 +1381,7 @@ namespace SpeedBall
 			splineDoubleKeyFrame2.Value = 1.0;
 			doubleAnimationUsingKeyFrames5.KeyFrames.Add(splineDoubleKeyFrame2);
 			DoubleAnimationUsingKeyFrames doubleAnimationUsingKeyFrames6 = new DoubleAnimationUsingKeyFrames();
-			Storyboard.SetTargetProperty(doubleAnimationUsingKeyFrames6, new PropertyPath("(UIElement.RenderTransform).(TransformGroup.Children)[0].(ScaleTransform.ScaleX)", new object[0]));
+			Storyboard.SetTargetProperty(doubleAnimationUsingKeyFrames6, new PropertyPath("(UIElement.RenderTransform).(TransformGroup.Children)[0].(ScaleTransform.ScaleX)"));
 			Storyboard.SetTarget(doubleAnimationUsingKeyFrames6, this.spdisplay);
 			this.sbAccTrun.Children.Add(doubleAnimationUsingKeyFrames6);
 			DiscreteDoubleKeyFrame discreteDoubleKeyFrame3 = new DiscreteDoubleKeyFrame();
@@ -1419,14 +1397,14 @@ namespace SpeedBall
 			discreteDoubleKeyFrame4.Value = 1.0;
 			doubleAnimationUsingKeyFrames6.KeyFrames.Add(discreteDoubleKeyFrame4);
 			DoubleAnimationUsingKeyFrames doubleAnimationUsingKeyFrames7 = new DoubleAnimationUsingKeyFrames();
-			Storyboard.SetTargetProperty(doubleAnimationUsingKeyFrames7, new PropertyPath("(UIElement.RenderTransform).(TransformGroup.Children)[0].(ScaleTransform.ScaleY)", new object[0]));
+			Storyboard.SetTargetProperty(doubleAnimationUsingKeyFrames7, new PropertyPath("(UIElement.RenderTransform).(TransformGroup.Children)[0].(ScaleTransform.ScaleY)"));
 			Storyboard.SetTarget(doubleAnimationUsingKeyFrames7, this.spdisplay);
 			this.sbAccTrun.Children.Add(doubleAnimationUsingKeyFrames7);
 			doubleAnimationUsingKeyFrames7.KeyFrames.Add(discreteDoubleKeyFrame3);
 			doubleAnimationUsingKeyFrames7.KeyFrames.Add(splineDoubleKeyFrame3);
 			doubleAnimationUsingKeyFrames7.KeyFrames.Add(discreteDoubleKeyFrame4);
 			DoubleAnimationUsingKeyFrames doubleAnimationUsingKeyFrames8 = new DoubleAnimationUsingKeyFrames();
-			Storyboard.SetTargetProperty(doubleAnimationUsingKeyFrames8, new PropertyPath("(UIElement.RenderTransform).(TransformGroup.Children)[3].(TranslateTransform.Y)", new object[0]));
+			Storyboard.SetTargetProperty(doubleAnimationUsingKeyFrames8, new PropertyPath("(UIElement.RenderTransform).(TransformGroup.Children)[3].(TranslateTransform.Y)"));
 			Storyboard.SetTarget(doubleAnimationUsingKeyFrames8, this.spdisplay);
 			this.sbAccTrun.Children.Add(doubleAnimationUsingKeyFrames8);
 			discreteDoubleKeyFrame3 = new DiscreteDoubleKeyFrame();
@@ -1439,7 +1417,7 @@ namespace SpeedBall
 			splineDoubleKeyFrame3.KeySpline = keySpline;
 			doubleAnimationUsingKeyFrames8.KeyFrames.Add(splineDoubleKeyFrame3);
 			DoubleAnimationUsingKeyFrames doubleAnimationUsingKeyFrames9 = new DoubleAnimationUsingKeyFrames();
-			Storyboard.SetTargetProperty(doubleAnimationUsingKeyFrames9, new PropertyPath("(UIElement.Opacity)", new object[0]));
+			Storyboard.SetTargetProperty(doubleAnimationUsingKeyFrames9, new PropertyPath("(UIElement.Opacity)"));
 			Storyboard.SetTarget(doubleAnimationUsingKeyFrames9, this.spdisplay);
 			this.sbAccTrun.Children.Add(doubleAnimationUsingKeyFrames9);
 			DiscreteDoubleKeyFrame discreteDoubleKeyFrame5 = new DiscreteDoubleKeyFrame();
@@ -1451,7 +1429,7 @@ namespace SpeedBall
 			splineDoubleKeyFrame3.Value = 1.0;
 			doubleAnimationUsingKeyFrames9.KeyFrames.Add(splineDoubleKeyFrame3);
 			DoubleAnimationUsingKeyFrames doubleAnimationUsingKeyFrames10 = new DoubleAnimationUsingKeyFrames();
-			Storyboard.SetTargetProperty(doubleAnimationUsingKeyFrames10, new PropertyPath("(UIElement.RenderTransform).(TranslateTransform.Y)", new object[0]));
+			Storyboard.SetTargetProperty(doubleAnimationUsingKeyFrames10, new PropertyPath("(UIElement.RenderTransform).(TranslateTransform.Y)"));
 			Storyboard.SetTarget(doubleAnimationUsingKeyFrames10, this.flashM);
 			this.sbAccTrun.Children.Add(doubleAnimationUsingKeyFrames10);
 			DiscreteDoubleKeyFrame discreteDoubleKeyFrame6 = new DiscreteDoubleKeyFrame();
@@ -1471,7 +1449,7 @@ namespace SpeedBall
 			splineDoubleKeyFrame4.Value = -10.0;
 			doubleAnimationUsingKeyFrames10.KeyFrames.Add(splineDoubleKeyFrame4);
 			DoubleAnimationUsingKeyFrames doubleAnimationUsingKeyFrames11 = new DoubleAnimationUsingKeyFrames();
-			Storyboard.SetTargetProperty(doubleAnimationUsingKeyFrames11, new PropertyPath("(UIElement.Opacity)", new object[0]));
+			Storyboard.SetTargetProperty(doubleAnimationUsingKeyFrames11, new PropertyPath("(UIElement.Opacity)"));
 			Storyboard.SetTarget(doubleAnimationUsingKeyFrames11, this.flashM);
 			this.sbAccTrun.Children.Add(doubleAnimationUsingKeyFrames11);
 			discreteDoubleKeyFrame6 = new DiscreteDoubleKeyFrame();
@@ -1622,7 +1600,7 @@ namespace SpeedBall
 		private void checkTiePostion()
 		{
 			// Right docking line is ScreenWidth - Width + 60, the same value as FLAG_RANGE_RIGHT.
-			Console.WriteLine(string.Format("{0}   >=   {1}", base.Left, SystemParameters.PrimaryScreenWidth - this.Width + 60.0));
+			Console.WriteLine(string.Format("{0}   >=   {1}", base.Left, SystemParameters.PrimaryScreenWidth - this.Width + OFFSET_RIGHT));
 			// Top and Bottom are clamped before the sides are looked at, so a top dock is only
 			// considered from Top 0.
 			if (base.Top > SystemParameters.PrimaryScreenHeight - this.Height)
@@ -1634,9 +1612,9 @@ namespace SpeedBall
 				base.Top = 0.0;
 			}
 			// 2 px of slack past the right line is tolerated before snapping back.
-			if (base.Left > SystemParameters.PrimaryScreenWidth - this.Width + 60.0 + 2.0)
+			if (base.Left > SystemParameters.PrimaryScreenWidth - this.Width + OFFSET_RIGHT + 2.0)
 			{
-				base.Left = SystemParameters.PrimaryScreenWidth - this.Width + 60.0;
+				base.Left = SystemParameters.PrimaryScreenWidth - this.Width + OFFSET_RIGHT;
 			}
 			// When tied, BallRoot is collapsed; only the clamping above applies then.
 			if (this.BallRoot.Visibility != Visibility.Visible)
@@ -1645,14 +1623,14 @@ namespace SpeedBall
 			}
 			// At or beyond the right line, with 0.4 px tolerance for rounding, the ball docks
 			// right if docking is on and it is not pinned; otherwise it snaps onto the line.
-			if (base.Left > SystemParameters.PrimaryScreenWidth - this.Width + 60.0 || Math.Abs(base.Left - (SystemParameters.PrimaryScreenWidth - this.Width + 60.0)) < 0.4)
+			if (base.Left > SystemParameters.PrimaryScreenWidth - this.Width + OFFSET_RIGHT || Math.Abs(base.Left - (SystemParameters.PrimaryScreenWidth - this.Width + OFFSET_RIGHT)) < 0.4)
 			{
 				if (appContext.IsBallTieMode && !this.isPined)
 				{
 					this.Animat_RightTie();
 					return;
 				}
-				base.Left = SystemParameters.PrimaryScreenWidth - this.Width + 60.0;
+				base.Left = SystemParameters.PrimaryScreenWidth - this.Width + OFFSET_RIGHT;
 				return;
 			}
 			else
@@ -1711,7 +1689,7 @@ namespace SpeedBall
 			this.SwitchView(EmBallMode.Normal);
 			// Recovering puts the window back on the docking line 60 px past the edge before the
 			// fade-in.
-			base.Left = SystemParameters.PrimaryScreenWidth - this.Width + 60.0;
+			base.Left = SystemParameters.PrimaryScreenWidth - this.Width + OFFSET_RIGHT;
 			this.IsAnimating = true;
 			this.CancelSearchShow();
 			this.sbRightRecover.Begin();
@@ -1729,8 +1707,7 @@ namespace SpeedBall
 
 		private void Animat_WaveBegin()
 		{
-			Action action = new Action(this.UI_Animat_WaveBegin);
-			base.Dispatcher.BeginInvoke(action);
+			base.Dispatcher.BeginInvoke(new Action(this.UI_Animat_WaveBegin));
 		}
 
 		public EmBallMode GetCurrentMode()
@@ -1752,8 +1729,7 @@ namespace SpeedBall
 
 		private void Animat_WaveStop()
 		{
-			Action action = new Action(this.UI_Animat_WaveStop);
-			base.Dispatcher.BeginInvoke(action);
+			base.Dispatcher.BeginInvoke(new Action(this.UI_Animat_WaveStop));
 		}
 
 		private void UI_Animat_WaveStop()
@@ -1896,10 +1872,9 @@ namespace SpeedBall
 				WraperData.GetInstance().TimerStart();
 				this.AnimatAcce_new.Visibility = Visibility.Collapsed;
 				this.SwitchView(EmBallMode.Normal);
-				Action action = new Action(this.Action_PopProcess);
 				// The deep acceleration command is posted so the stop and view switch take effect
 				// first.
-				base.Dispatcher.BeginInvoke(action, DispatcherPriority.Normal);
+				base.Dispatcher.BeginInvoke(new Action(this.Action_PopProcess), DispatcherPriority.Normal);
 				return;
 			}
 			Console.WriteLine("MouseDBClick==1 {0:ssfff}", DateTime.Now);
@@ -1974,7 +1949,7 @@ namespace SpeedBall
 			{
 				// Past the right line the ball is dimmed and the right grip is moved so it stays
 				// on the screen edge.
-				if (base.Left >= SystemParameters.PrimaryScreenWidth - this.Width + 60.0)
+				if (base.Left >= SystemParameters.PrimaryScreenWidth - this.Width + OFFSET_RIGHT)
 				{
 					this.BallRoot.Opacity = 0.5;
 					GridTie.Visibility = Visibility.Visible;
@@ -2105,14 +2080,7 @@ namespace SpeedBall
 		[Conditional("DEBUG")]
 		private void DebugWriteState(string info)
 		{
-			string text = string.Format("{0} {1} state :{2} isAn:{3} {4}", new object[]
-			{
-				DateTime.Now.ToString("ssfff"),
-				info,
-				this.current_Mode,
-				this.IsAnimating,
-				Thread.CurrentThread.ManagedThreadId
-			});
+			string text = string.Format("{0} {1} state :{2} isAn:{3} {4}", DateTime.Now.ToString("ssfff"), info, this.current_Mode, this.IsAnimating, Thread.CurrentThread.ManagedThreadId);
 			Console.WriteLine(text);
 			LogHelper.Debug(text);
 		}
@@ -2123,12 +2091,7 @@ namespace SpeedBall
 			ItemInfo itemInfo = (sender as Button).Tag as ItemInfo;
 			if (itemInfo != null)
 			{
-				Action<string, string> action = new Action<string, string>(EvritraBusiness.RunCommand);
-				base.Dispatcher.BeginInvoke(action, new object[]
-				{
-					itemInfo.Command,
-					itemInfo.Param
-				});
+				base.Dispatcher.BeginInvoke(new Action<string, string>(EvritraBusiness.RunCommand), itemInfo.Command, itemInfo.Param);
 			}
 			else
 			{
@@ -2234,7 +2197,7 @@ namespace SpeedBall
 			}
 			if (!this.timerTask.IsEnabled)
 			{
-				this.timerTask.Interval = TimeSpan.FromMilliseconds((double)msecond);
+				this.timerTask.Interval = TimeSpan.FromMilliseconds(msecond);
 				this.timerTask.Tag = p;
 				this.timerTask.Start();
 				return;
@@ -2244,12 +2207,12 @@ namespace SpeedBall
 			if ((this.timerTask.Tag as Action) == p)
 			{
 				this.timerTask.Stop();
-				this.timerTask.Interval = TimeSpan.FromMilliseconds((double)msecond);
+				this.timerTask.Interval = TimeSpan.FromMilliseconds(msecond);
 				this.timerTask.Start();
 				return;
 			}
 			this.timerTask.Stop();
-			this.timerTask.Interval = TimeSpan.FromMilliseconds((double)msecond);
+			this.timerTask.Interval = TimeSpan.FromMilliseconds(msecond);
 			this.timerTask.Tag = p;
 			this.timerTask.Start();
 		}
@@ -2504,8 +2467,7 @@ namespace SpeedBall
 					if (this.n_gc_clear++ > 60)
 					{
 						this.n_gc_clear = 0;
-						Action action = new Action(EvritraBusiness.RunGCClean);
-						base.Dispatcher.BeginInvoke((Delegate)action, DispatcherPriority.Background, new object[0]);
+						base.Dispatcher.BeginInvoke(new Action(EvritraBusiness.RunGCClean), DispatcherPriority.Background);
 					}
 					// Nothing changes while visible and not full screen, or hidden and still full
 					// screen.
@@ -2521,16 +2483,16 @@ namespace SpeedBall
 						return;
 					}
 				}
-				StringBuilder stringBuilder = new StringBuilder(1024);
-				StringBuilder stringBuilder2 = new StringBuilder(1024);
-				WindowsHelper.GetWindowText(foregroundWindow, stringBuilder, 1024);
-				WindowsHelper.GetClassName(foregroundWindow, stringBuilder2, 1024);
-				string text = stringBuilder.ToString();
-				string text2 = stringBuilder2.ToString();
+				StringBuilder titleBuilder = new StringBuilder(1024);
+				StringBuilder classBuilder = new StringBuilder(1024);
+				WindowsHelper.GetWindowText(foregroundWindow, titleBuilder, 1024);
+				WindowsHelper.GetClassName(foregroundWindow, classBuilder, 1024);
+				string title = titleBuilder.ToString();
+				string className = classBuilder.ToString();
 				bool isdesktop = false;
 				// The desktop windows and the LVA window are not treated as full-screen apps, so
 				// the ball stays visible over them.
-				if ((text == "" && text2 == "WorkerW") || (text == "Program Manager" && text2 == "Progman") || text == "LVA")
+				if ((title == "" && className == "WorkerW") || (title == "Program Manager" && className == "Progman") || title == "LVA")
 				{
 					isdesktop = true;
 				}
