@@ -99,7 +99,7 @@ namespace SpeedBall
                 // is set directly, which notifies nobody.
                 if (bollMode == EmBallMode.LVA_Listen)
                 {
-                    LogHelper.Info(string.Format("dev IsWaving  = {0}", IsWaving), new object[0]);
+                    LogHelper.Info(string.Format("dev IsWaving  = {0}", IsWaving));
                     if (!IsWaving)
                     {
                         IsWaving = true;

@@ -36,10 +36,10 @@ namespace SpeedBall
         /// </summary>
         public void Initalize()
         {
-            WatcherOffice.GetInstance().OnOfficeOpend += MainWindow_OnOfficeOpend;
+            WatcherOffice.GetInstance().OnOfficeOpend += WatcherOffice_OnOfficeOpend;
             WatcherOffice.GetInstance().StartWatch();
 
-            WatcherLTWork.GetInstance().OnNeedRestNotify += MainWindow_OnNeedRestNotify;
+            WatcherLTWork.GetInstance().OnNeedRestNotify += WatcherLTWork_OnNeedRestNotify;
             WatcherLTWork.GetInstance().StartWatch();
         }
 
@@ -48,8 +48,8 @@ namespace SpeedBall
         /// </summary>
         public void UnInitalize()
         {
-            WatcherOffice.GetInstance().OnOfficeOpend -= MainWindow_OnOfficeOpend;
-            WatcherLTWork.GetInstance().OnNeedRestNotify -= MainWindow_OnNeedRestNotify;
+            WatcherOffice.GetInstance().OnOfficeOpend -= WatcherOffice_OnOfficeOpend;
+            WatcherLTWork.GetInstance().OnNeedRestNotify -= WatcherLTWork_OnNeedRestNotify;
         }
 
         public static MainWindow GetMainBall()
@@ -67,7 +67,7 @@ namespace SpeedBall
 
         }
 
-        private void MainWindow_OnOfficeOpend()
+        private void WatcherOffice_OnOfficeOpend()
         {
             // The suite's switch and the user's "don't remind" date come first.
             if (!AppContext.GetInstance().UseOfficeReminder || !EvritraBusiness.MessageIsVailable(EmMessage.OfficeFind))
@@ -102,7 +102,7 @@ namespace SpeedBall
         }
 
 
-        private void MainWindow_OnNeedRestNotify()
+        private void WatcherLTWork_OnNeedRestNotify()
         {
             if (!AppContext.GetInstance().UseLongtimeReminder || !EvritraBusiness.MessageIsVailable(EmMessage.LongTimeWork))
             {

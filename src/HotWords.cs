@@ -48,7 +48,7 @@ namespace SpeedBall
             // The interval is in whole hours, so 6 gives a refresh every 6 hours. The tick runs on
             // the dispatcher thread, and the web call inside it is synchronous.
             this.timer.Interval = TimeSpan.FromHours(hotWordTimeInterval);
-            LogHelper.Info(string.Format("HotWord 更新周期{0}小时", hotWordTimeInterval), new object[0]);
+            LogHelper.Info(string.Format("HotWord 更新周期{0}小时", hotWordTimeInterval));
             this.timer.Tick += this.Timer_Tick;
             if (this.usingHotWord)
             {
@@ -59,7 +59,7 @@ namespace SpeedBall
         private void Timer_Tick(object sender, EventArgs e)
         {
             this.UpdateHotWordList();
-            LogHelper.Info("UpdateHotWordList tick tick tick ", new object[0]);
+            LogHelper.Info("UpdateHotWordList tick tick tick ");
         }
 
         private List<string> GetHotwordFromFile()
@@ -129,13 +129,11 @@ namespace SpeedBall
                 return;
             }
             string hotwordfilename = this.getHotWordFile();
-            LogHelper.Info("Save Hotword Data to " + hotwordfilename, new object[0]);
+            LogHelper.Info("Save Hotword Data to " + hotwordfilename);
             JObject jobject = new JObject();
             // LoadHotwordDataFromFile reads only "data", so this timestamp is informational.
             jobject.Add("time", DateTime.Now.ToString("HH:mm:ssss"));
-            string[] objectArray = hotWordData.ToArray();
-            JArray jou = new JArray(objectArray);
-            jobject.Add("data", jou);
+            jobject.Add("data", new JArray(hotWordData.ToArray()));
             File.WriteAllText(hotwordfilename, jobject.ToString());
             return;
         }
@@ -147,7 +145,7 @@ namespace SpeedBall
         public List<string> LoadHotwordDataFromFile()
         {
             string hotfile = this.getHotWordFile();
-            LogHelper.Info("Load Hotword Data from " + hotfile, new object[0]);
+            LogHelper.Info("Load Hotword Data from " + hotfile);
             if (!File.Exists(hotfile))
             {
                 return null;
@@ -231,7 +229,7 @@ namespace SpeedBall
                 }
                 if (updateFromWeb == true)
                 {
-                    LogHelper.Info("更新 hotwordlist From web", new object[0]);
+                    LogHelper.Info("更新 hotwordlist From web");
                     if (this.HotWordsList != null)
                     {
                         this.HotWordsList.Clear();
@@ -242,13 +240,13 @@ namespace SpeedBall
                 }
                 else if (updateFromLocal == true)
                 {
-                    LogHelper.Info("更新 hotwordlist From local", new object[0]);
+                    LogHelper.Info("更新 hotwordlist From local");
                     this.HotWordsList =hlocal;
                     this.wordIndes = 0;
                 }
                 else
                 {
-                    LogHelper.Info("为获取到 hotwordlist 显示主人....", new object[0]);
+                    LogHelper.Info("为获取到 hotwordlist 显示主人....");
                     HotWordsList = null;
                 }
 

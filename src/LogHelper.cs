@@ -8,7 +8,7 @@ using System.Threading;
 namespace SpeedBall
 {
     /// <summary>
-    /// Static file logger. Every write goes through WriteLog, which serializes on ooo and reopens
+    /// Static file logger. Every write goes through WriteLog, which serializes on logLock and reopens
     /// the file for each line. LogPath is set only by InitLog, so lines logged before it are
     /// dropped by the catch.
     /// </summary>
@@ -19,7 +19,7 @@ namespace SpeedBall
         private static extern int GetPrivateProfileInt(string lpAppName, string lpKeyName, int nDefault, string lpFileName);
         public static string _logPath = string.Empty;
         public static StreamWriter streamwriter = null;
-        public static object ooo = new object();
+        public static object logLock = new object();
         public static int g_evritra_log_encryped = 1;
         public static string g_inconfig = @"c:\config.ini";
         public static string LogPath
@@ -61,7 +61,7 @@ namespace SpeedBall
 
             // The lock covers the size check and the append together, so two threads in this
             // process cannot interleave partial records or delete the file during a write.
-            Monitor.Enter(ooo);
+            Monitor.Enter(logLock);
             try
             {
                 LogCheckMaxSize();
@@ -79,7 +79,7 @@ namespace SpeedBall
             }
             finally
             {
-                Monitor.Exit(ooo);
+                Monitor.Exit(logLock);
             }
 
         }
@@ -116,7 +116,7 @@ namespace SpeedBall
         {
             string _logFolderPath = Environment.ExpandEnvironmentVariables("%PROGRAMDATA%") + "\\Evritra\\devicecenter\\logs";
             string _logPath = Path.Combine(_logFolderPath, LogFileName + ".txt");
-            string _logPatAesh = Path.Combine(_logFolderPath, LogFileName + ".logdat");
+            string _logDatPath = Path.Combine(_logFolderPath, LogFileName + ".logdat");
 
             //1.检查文件夹是否存在，如果不存在先创建
             if (!Directory.Exists(_logFolderPath))
@@ -137,21 +137,21 @@ namespace SpeedBall
             }
             else
             {
-                _logPatAesh = _logPath;
+                _logDatPath = _logPath;
             }
 
             // A leftover log above 1 MiB (1,048,576 bytes) is deleted at startup. This is the same
             // cap LogCheckMaxSize applies before each write.
-            if (System.IO.File.Exists(_logPatAesh))
+            if (System.IO.File.Exists(_logDatPath))
             {
-                FileInfo file = new FileInfo(_logPatAesh);
+                FileInfo file = new FileInfo(_logDatPath);
                 if (file.Length > 1024 * 1024)
                 {
-                    System.IO.File.Delete(_logPatAesh);
+                    System.IO.File.Delete(_logDatPath);
 
                 }
             }
-            LogPath = _logPatAesh;
+            LogPath = _logDatPath;
         }
 
         /// <summary>

@@ -27,7 +27,7 @@ namespace SpeedBall
         protected override void OnSourceInitialized(EventArgs e)
         {
             // The popup closes itself as soon as it loses focus.
-            Deactivated += MainWindow_Deactivated;
+            Deactivated += PopWindow_Deactivated;
 
             // Runs before the window is first shown, so the shorter layout is never seen at full
             // height.
@@ -90,7 +90,7 @@ namespace SpeedBall
         }
 
 
-        private void MainWindow_Deactivated(object sender, EventArgs e)
+        private void PopWindow_Deactivated(object sender, EventArgs e)
         {
             LogHelper.WriteLog("Pop_Window|Deactivate");
 
@@ -98,8 +98,7 @@ namespace SpeedBall
             {
                 // Close is queued rather than called inside the Deactivated handler, so it runs
                 // after the current event finishes.
-                Action deleg = new Action(Close);
-                this.Dispatcher.BeginInvoke(deleg);
+                this.Dispatcher.BeginInvoke(new Action(Close));
             }
             catch (Exception ex)
             {

@@ -161,7 +161,7 @@ namespace SpeedBall
             wndrect = new Rect(parentRect.Left, parentRect.Bottom,
                 wnd.Width, wnd.Height);
 
-            wnd.Left = wndrect.Left + 15;
+            wnd.Left = wndrect.Left + OFFSET;
             wnd.Top = wndrect.Top;
             
         }
@@ -483,7 +483,7 @@ namespace SpeedBall
             Int32 result = 0;
             // SetParent, unlike the owner change above, makes the window a real child of the
             // desktop window, so its position becomes relative to that parent.
-            result = (Int32)SetParent(handle, desktopPtr).ToInt32();
+            result = SetParent(handle, desktopPtr).ToInt32();
 
             LogHelper.WriteLog(String.Format("InsertToDesktop {0:X} {1:X}={2:X}", handle, desktopPtr, result));
         }
@@ -520,7 +520,7 @@ namespace SpeedBall
             Window win = null;
             if (!weakref.IsAlive)
             {
-                win = (Window)Activator.CreateInstance<T>();
+                win = Activator.CreateInstance<T>();
                 weakref.Target = win;
             }
             else
@@ -534,7 +534,7 @@ namespace SpeedBall
                 if (src == null || src.IsDisposed || !win.IsLoaded)
                 {
                     weakref.Target = null;
-                    win = (Window)Activator.CreateInstance<T>();
+                    win = Activator.CreateInstance<T>();
                     weakref.Target = win;
                 }
             }
@@ -584,17 +584,17 @@ namespace SpeedBall
         {
 
             WindowInteropHelper helper = new WindowInteropHelper(mainWindow);
-            int exStyle = (int)WindowsStyleAPI.GetWindowLong(helper.Handle, (int)-20);
+            int exStyle = WindowsStyleAPI.GetWindowLong(helper.Handle, -20);
             exStyle &= ~(int)WindowsStyleAPI.ExtendedWindowStyles.WS_EX_APPWINDOW;
             exStyle |= unchecked((int)WindowsStyleAPI.ExtendedWindowStyles.WS_EX_WINDOWEDGE);
-            WindowsStyleAPI.SetWindowLong(helper.Handle, (int)-20, (IntPtr)exStyle);
+            WindowsStyleAPI.SetWindowLong(helper.Handle, -20, (IntPtr)exStyle);
 
             // Index -20 is the extended style. Tool-window style keeps the window off the taskbar
             // and Alt+Tab.
-            int exStyle1 = (int)WindowsStyleAPI.GetWindowLong(helper.Handle, (int)-20);
-            exStyle1 &= ~(int)WindowsStyleAPI.ExtendedWindowStyles.WS_EX_ACCEPTFILES;
-            exStyle1 |= (int)WindowsStyleAPI.ExtendedWindowStyles.WS_EX_TOOLWINDOW;
-            WindowsStyleAPI.SetWindowLong(helper.Handle, (int)-20, (IntPtr)exStyle1);
+            int toolExStyle = WindowsStyleAPI.GetWindowLong(helper.Handle, -20);
+            toolExStyle &= ~(int)WindowsStyleAPI.ExtendedWindowStyles.WS_EX_ACCEPTFILES;
+            toolExStyle |= (int)WindowsStyleAPI.ExtendedWindowStyles.WS_EX_TOOLWINDOW;
+            WindowsStyleAPI.SetWindowLong(helper.Handle, -20, (IntPtr)toolExStyle);
 
         }
 
@@ -603,9 +603,9 @@ namespace SpeedBall
 
             WindowInteropHelper helper = new WindowInteropHelper(mainWindow);
 
-            int exStyle1 = (int)WindowsStyleAPI.GetWindowLong(helper.Handle, (int)-20);
-            exStyle1 |= (int)WindowsStyleAPI.ExtendedWindowStyles.WS_EX_TOOLWINDOW;
-            WindowsStyleAPI.SetWindowLong(helper.Handle, (int)-20, (IntPtr)exStyle1);
+            int exStyle = WindowsStyleAPI.GetWindowLong(helper.Handle, -20);
+            exStyle |= (int)WindowsStyleAPI.ExtendedWindowStyles.WS_EX_TOOLWINDOW;
+            WindowsStyleAPI.SetWindowLong(helper.Handle, -20, (IntPtr)exStyle);
 
         }
 
@@ -614,18 +614,18 @@ namespace SpeedBall
         /// </summary>
         internal static void SetExStyle(IntPtr handle, WindowsStyleAPI.ExtendedWindowStyles style)
         {
-            int exStyle1 = (int)WindowsStyleAPI.GetWindowLong(handle, (int)-20);
-            exStyle1 |= (int)style;
-            WindowsStyleAPI.SetWindowLong(handle, (int)-20, (IntPtr)exStyle1);
+            int exStyle = WindowsStyleAPI.GetWindowLong(handle, -20);
+            exStyle |= (int)style;
+            WindowsStyleAPI.SetWindowLong(handle, -20, (IntPtr)exStyle);
         }
         /// <summary>
         /// Clears only the given extended style bits.
         /// </summary>
         internal static void UnSetExStyle(IntPtr handle, WindowsStyleAPI.ExtendedWindowStyles style)
         {
-            int exStyle1 = (int)WindowsStyleAPI.GetWindowLong(handle, (int)-20);
-            exStyle1 &= ~(int)style;
-            WindowsStyleAPI.SetWindowLong(handle, (int)-20, (IntPtr)exStyle1);
+            int exStyle = WindowsStyleAPI.GetWindowLong(handle, -20);
+            exStyle &= ~(int)style;
+            WindowsStyleAPI.SetWindowLong(handle, -20, (IntPtr)exStyle);
         }
 
         /// <summary>

@@ -183,10 +183,9 @@ namespace SpeedBall.Common
             return fd;
         }
 
-        internal static workdata CancelInvoke(Delegate animatHide)
+        internal static workdata CancelInvoke(Delegate del)
         {
-            workdata workData = DeleteTimer(animatHide);
-            return workData;
+            return DeleteTimer(del);
         }
     }
 }

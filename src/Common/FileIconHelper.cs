@@ -61,7 +61,7 @@ namespace SpeedBall.Common
             return icon;
         }
 
-        public static System.Drawing.Icon getIcon2(string FilePath)
+        public static System.Drawing.Icon getAssociatedIcon(string FilePath)
         {
             return System.Drawing.Icon.ExtractAssociatedIcon(FilePath);
         }
@@ -80,8 +80,8 @@ namespace SpeedBall.Common
                 appIconPath += "\\evritra\\devicecenter\\DisplayIcons\\";
                 Directory.CreateDirectory(appIconPath);
             }
-            string tmp = System.IO.Path.GetExtension(fullpath);
-            string iconPath = appIconPath + tmp + ".png";
+            string extension = System.IO.Path.GetExtension(fullpath);
+            string iconPath = appIconPath + extension + ".png";
             if (!File.Exists(iconPath))
             {
                 try

@@ -27,7 +27,7 @@ namespace SpeedBall.Common
         /// The same id is used to register and to unregister. Hotkey messages report this id, so
         /// the message handler compares against MessageID.
         /// </summary>
-        private int messageID = 1000;//初始化一个不重复的整数
+        private int messageID = MainWindow.WM_TestSearch_ID;//初始化一个不重复的整数
 
         /// <summary>
         /// Captured once when the singleton is created. MainWindow must already have a window
@@ -56,15 +56,15 @@ namespace SpeedBall.Common
         /// <summary>
         /// 注册快捷键
         /// </summary>
-        /// <param name="key"></param>
-        public void RegistShortCutKey(KeyModifiers key, System.Windows.Forms.Keys key1)
+        /// <param name="modifiers"></param>
+        public void RegistShortCutKey(KeyModifiers modifiers, System.Windows.Forms.Keys key)
         {
             // Registration fails when another application already holds the combination. The
             // failure is only logged.
             if (!RegisterHotKey(handle,//当前窗口句柄
                     messageID,//消息名称，整数且不能重复
-                    key,//组合键
-                    key1 //具体键
+                    modifiers,//组合键
+                    key //具体键
                 ))
             {
                 LogHelper.WriteLog("注册快捷键失败");

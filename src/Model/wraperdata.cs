@@ -6,7 +6,6 @@ using System.Windows.Media.Animation;
 using System.Windows.Controls.Primitives;
 using System.Windows.Controls;
 using System;
-using System.Diagnostics;
 
 namespace SpeedBall.Model
 {
@@ -25,7 +24,7 @@ namespace SpeedBall.Model
            // is read right away so the widget doesn't wait a tick.
            if (DT == null)
            {
-               LogHelper.WriteLog("new DispatcherTimer", (StackTrace)null);
+               LogHelper.WriteLog("new DispatcherTimer");
                DT = new System.Windows.Threading.DispatcherTimer();
 
                DT.Interval = new TimeSpan(0, 0, 1);
@@ -34,7 +33,7 @@ namespace SpeedBall.Model
            }
            if (!DT.IsEnabled)
            {
-               LogHelper.WriteLog("DispatcherTimer start", (StackTrace)null);
+               LogHelper.WriteLog("DispatcherTimer start");
                DT.Start();
            }
        }
@@ -51,7 +50,7 @@ namespace SpeedBall.Model
        {
            if (!AutoUpdate)
            {
-               LogHelper.WriteLog("AutoUpdate false", (StackTrace)null);
+               LogHelper.WriteLog("AutoUpdate false");
                return;
            }
            updateData();
