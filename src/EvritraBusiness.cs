@@ -133,11 +133,11 @@ namespace SpeedBall
 
         }
 
-        internal static bool MessageIsVailable(EmMessage officeFind)
+        internal static bool MessageIsVailable(EmMessage messageType)
         {
             // The stored value is a "do not disturb until" time; messages are allowed when nothing
             // is stored, the text does not parse, or the time has passed.
-            string nodis = GetConfigValueIml(MessageGetRegKey(officeFind));
+            string nodis = GetConfigValueIml(MessageGetRegKey(messageType));
             if (string.IsNullOrEmpty(nodis))
             {
                 return true;
@@ -167,7 +167,7 @@ namespace SpeedBall
             ctx.IsDrariBex = IsDrariBexPC();
             // IsRescuer also returns true on a native failure, which can select the Rescuer skin
             // when no skin is saved.
-            ctx.IsRescuer = IsRescuer(); ;
+            ctx.IsRescuer = IsRescuer();
             // An explicit saved skin always wins; only when none of the four known names is stored
             // does the machine detection pick the skin, and Cloud is the fallback.
             string skin = EvritraBusiness.GetConfigValueIml("skin");
@@ -522,17 +522,16 @@ namespace SpeedBall
 
         public static bool SaveConfigIml(string Key, string Value)
         {
-            StackTrace st = new StackTrace(true);
             try
             {
-                RegistryKey localMachine = Registry.CurrentUser;
+                RegistryKey currentUser = Registry.CurrentUser;
                 const string fk = @"SOFTWARE\Evritra\PcManager\AccelBall\";
                 // The key is opened for write with full control and created only if absent; a
                 // failed write returns false.
-                RegistryKey rkHive = localMachine.OpenSubKey(fk, RegistryKeyPermissionCheck.ReadWriteSubTree, RegistryRights.FullControl);
+                RegistryKey rkHive = currentUser.OpenSubKey(fk, RegistryKeyPermissionCheck.ReadWriteSubTree, RegistryRights.FullControl);
                 if (rkHive == null)
                 {
-                    rkHive = localMachine.CreateSubKey(fk, RegistryKeyPermissionCheck.ReadWriteSubTree);
+                    rkHive = currentUser.CreateSubKey(fk, RegistryKeyPermissionCheck.ReadWriteSubTree);
                 }
 
                 rkHive.SetValue(Key, Value);
@@ -637,7 +636,6 @@ namespace SpeedBall
 
         public static string GetConfigValueIml(string Key)
         {
-            StackTrace st = new StackTrace(true);
             try
             {
                 // The path casing differs from the writer's; registry key names are
@@ -744,14 +742,14 @@ namespace SpeedBall
                     WndHelper.ShowWindow<WSkinMng>();
                     break;
                 case "cmd_voicedict":
-                    string voiceExe;
-                    string voiceExed = GetVoiceDictationFullPath(out voiceExe);
-                    if (voiceExed.Length > 0)
+                    string voiceType;
+                    string voicePath = GetVoiceDictationFullPath(out voiceType);
+                    if (voicePath.Length > 0)
                     {
                         // The registry "type" value becomes the command-line argument and
                         // installPath plus ProcessName the executable; if either is missing,
                         // control jumps to the no-op "cmd_lva" case.
-                        Process.Start(voiceExed, voiceExe);
+                        Process.Start(voicePath, voiceType);
                         break;
                     }
                     else
@@ -759,11 +757,11 @@ namespace SpeedBall
                         goto case "cmd_lva";
                     }
                 case "cmd_voicetrans":
-                    string voiceExeT;
-                    string voiceExedT = GetVoiceTransFullPath(out voiceExeT);
-                    if (voiceExedT.Length > 0)
+                    string transType;
+                    string transPath = GetVoiceTransFullPath(out transType);
+                    if (transPath.Length > 0)
                     {
-                        Process.Start(voiceExedT, voiceExeT);
+                        Process.Start(transPath, transType);
                         break;
                     }
                     else
@@ -1056,9 +1054,9 @@ namespace SpeedBall
             return true;
         }
 
-        public static bool SaveTopMostModel(int _c)
+        public static bool SaveTopMostModel(int model)
         {
-            return SaveConfigIml("TopMostModel", _c.ToString());
+            return SaveConfigIml("TopMostModel", model.ToString());
         }
 
         public static int GetTopMostModel()
@@ -1092,8 +1090,7 @@ namespace SpeedBall
         }
         public static bool SaveIconVersion(int value)
         {
-            int r = value;
-            return SaveConfigIml("IconVersion", r.ToString());
+            return SaveConfigIml("IconVersion", value.ToString());
         }
 
         public static int GetBallUsingSearchModel()
@@ -1155,9 +1152,9 @@ namespace SpeedBall
             SaveConfigIml("mentor2", "1");
         }
 
-        public static bool SaveTieModel(int _c)
+        public static bool SaveTieModel(int model)
         {
-            return SaveConfigIml("TieModel", _c.ToString());
+            return SaveConfigIml("TieModel", model.ToString());
         }
 
         public static int GetTieModel()
@@ -1258,12 +1255,10 @@ namespace SpeedBall
         }
         public static String GetVoiceModulePath(string type, out string param)
         {
-            string o, r;
-            param = r = string.Empty;
-            o = r;
+            string fullPath;
+            param = fullPath = string.Empty;
             try
             {
-                var localMachine = Registry.LocalMachine;
                 string fk = @"SOFTWARE\Evritra\VoiceService\";
 
                 // The VoiceService key is tried first and LVA second; installPath and ProcessName
@@ -1276,7 +1271,7 @@ namespace SpeedBall
                     param = RegistryWOW6432.GetRegKey64(RegHive.HKEY_LOCAL_MACHINE, fk, type);
                     if (string.IsNullOrEmpty(param))
                     {
-                        return r;
+                        return string.Empty;
                     }
                 }
 
@@ -1284,26 +1279,26 @@ namespace SpeedBall
 
                 if (string.IsNullOrEmpty(installpath))
                 {
-                    return r;
+                    return string.Empty;
                 }
                 string process = RegistryWOW6432.GetRegKey64(RegHive.HKEY_LOCAL_MACHINE, fk, "ProcessName");
                 if (string.IsNullOrEmpty(process))
                 {
-                    return r;
+                    return string.Empty;
                 }
 
                 // The result is empty unless all three registry values exist; callers use a length
                 // above 0 as "supported".
-                o = Path.Combine(installpath, process);
+                fullPath = Path.Combine(installpath, process);
 
-                return o;
+                return fullPath;
             }
             catch (Exception ex)
             {
 
                 LogHelper.Info(ex.Message);
             }
-            return o;
+            return fullPath;
 
         }
         public static string GetVoiceTransFullPath(out string param)
@@ -1588,30 +1583,29 @@ namespace SpeedBall
         //获取蓝影播放器安装路径
         public static string AppVideo_InstallPath()
         {
-            StackTrace st = new StackTrace(true);
             string appVideoPath = string.Empty;
             try
             {
-                RegistryKey localMachine = Registry.CurrentUser;
+                RegistryKey currentUser = Registry.CurrentUser;
                 const string fk = @"SOFTWARE\Microsoft\Windows\CurrentVersion\App Paths\EvritraVideo\"; //EvritraVideo从注册表中读取安装信息值，读取路径
-                RegistryKey rkHive = localMachine.OpenSubKey(fk);
-                LogHelper.WriteLog("Video_IsInstal From Registry Key : " + localMachine, null);
+                RegistryKey rkHive = currentUser.OpenSubKey(fk);
+                LogHelper.WriteLog("Video_IsInstal From Registry Key : " + currentUser, null);
                 if (rkHive != null)
                 {
                     var regValue = rkHive.GetValue(""); //读取读取“空”键的值
                     if (regValue != null)
                     {
                         //读出来的字符串中有不可见的编码，导致TrimEnd和Trim无法正确过滤
-                        string AM = ((string)regValue.ToString());
+                        string path = regValue.ToString();
                         // The registry value can carry an embedded NUL followed by leftover
                         // characters that Trim does not remove, so the string is cut at the first
                         // '\0' before trimming; "C:\App\0xyz" becomes "C:\App".
-                        int index = AM.IndexOf('\0');//避免修改字符串长度，修改为读出，判断
+                        int index = path.IndexOf('\0');//避免修改字符串长度，修改为读出，判断
                         if (index != -1)
                         {
-                            AM = AM.Substring(0, index);
+                            path = path.Substring(0, index);
                         }
-                        appVideoPath = AM.Trim();
+                        appVideoPath = path.Trim();
                     }
                     if (string.IsNullOrEmpty(appVideoPath))
                     {
@@ -1619,16 +1613,16 @@ namespace SpeedBall
                         if (regValue2 != null)
                         {
                             //读出来的字符串中有不可见的编码，导致TrimEnd和Trim无法正确过滤
-                            string AM = ((string)regValue2.ToString());
+                            string path = regValue2.ToString();
                             // The same cut-at-NUL rule applies to the "Path" fallback value, which
                             // is read only when the default value is missing or blank after
                             // trimming.
-                            int index = AM.IndexOf('\0');//避免修改字符串长度，修改为读出，判断
+                            int index = path.IndexOf('\0');//避免修改字符串长度，修改为读出，判断
                             if (index != -1)
                             {
-                                AM = AM.Substring(0, index);
+                                path = path.Substring(0, index);
                             }
-                            appVideoPath = AM.Trim();
+                            appVideoPath = path.Trim();
                         }
 
                     }
@@ -1819,8 +1813,6 @@ namespace SpeedBall
                     {
                         return false;
                     }
-                    var s = sb.ToString();
-
                     JObject root = null;
                     try
                     {
@@ -1844,13 +1836,11 @@ namespace SpeedBall
 
                     foreach (var row in arr)
                     {
-                        object a = (object)row;
-
-                        Console.WriteLine(a.ToString());
+                        Console.WriteLine(row.ToString());
 
                         // The channel must match an entry exactly; unlike the hot word list, "*"
                         // has no special meaning here.
-                        if (a.ToString() == currentChannel)
+                        if (row.ToString() == currentChannel)
                         {
                             r = true;
                             break;
@@ -2010,8 +2000,6 @@ namespace SpeedBall
                     {
                         return false;
                     }
-                    var s = sb.ToString();
-
                     JObject root = null;
                     try
                     {

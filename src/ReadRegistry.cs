@@ -48,10 +48,10 @@ namespace SpeedBall
         }
 
         /// <summary>
-        /// Writes b as topspeedmode only when that value already exists, then returns true for
-        /// either b. If the subkey is missing, nothing is written and the result is false.
+        /// Writes topSpeed as topspeedmode only when that value already exists, then returns true
+        /// for either value. If the subkey is missing, nothing is written and the result is false.
         /// </summary>
-        public static bool GetEvritraTopspeedMode(bool b)
+        public static bool SetEvritraTopspeedMode(bool topSpeed)
         {
             string strOut = "";
             using RegistryKey Key = Registry.CurrentUser.OpenSubKey(@"SOFTWARE\Evritra\PcManager\Configs", true);
@@ -68,12 +68,12 @@ namespace SpeedBall
             catch
             {
                 // Seeds the value with 1 when it is absent. strOut stays empty, so this call
-                // returns false, and b is not applied until the next call.
+                // returns false, and topSpeed is not applied until the next call.
                 SetConfigsValue("topspeedmode", "1", RegistryValueKind.DWord);
             }
             if (strOut != "")
             {
-                if (b)
+                if (topSpeed)
                 {
                     // With RegistryValueKind.DWord, SetValue converts the string "1" to the DWORD
                     // number 1.
@@ -521,9 +521,9 @@ namespace SpeedBall
             {
 
 
-                uint lResult = RegOpenKeyEx(inHive, inKeyName, (uint)0,
+                uint lResult = RegOpenKeyEx(inHive, inKeyName, 0,
                     (int)KEY_QUERY_VALUE | (int)in32or64key, out sh);
-                if (lResult != 0) return null;
+                if (lResult != ERROR_SUCCESS) return null;
 
                 uint Type = 0;
 
@@ -532,8 +532,7 @@ namespace SpeedBall
                 StringBuilder sb = new StringBuilder((int)size);
                 RegQueryValueEx(sh, inPropertyName, 0, ref Type, sb, ref size);
 
-                string retS = sb.ToString();
-                return retS;
+                return sb.ToString();
             }
             finally
             {
