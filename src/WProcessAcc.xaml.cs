@@ -146,11 +146,11 @@ namespace SpeedBall
             SetBall_Word_Color();
             // The process query runs on a background thread so the loading animation keeps
             // spinning. IsBackground lets the process exit without waiting for this thread.
-            Thread THread = new Thread(ThreadStartingPoint);
-            THread.SetApartmentState(ApartmentState.STA);
-            THread.IsBackground = true;
-            THread.Start();
-            LogHelper.WriteLog(string.Format("process win load"));
+            Thread thread = new Thread(ThreadStartingPoint);
+            thread.SetApartmentState(ApartmentState.STA);
+            thread.IsBackground = true;
+            thread.Start();
+            LogHelper.WriteLog("process win load");
         }
         /// <summary>
         /// Reads the process info on a worker thread, then shows it on the UI thread.
@@ -162,7 +162,7 @@ namespace SpeedBall
             int result = -2;
             try
             {
-                LogHelper.WriteLog(string.Format("process win GetAcceProcess"));
+                LogHelper.WriteLog("process win GetAcceProcess");
                 result = APIWraper.GetAcceProcess(buf, BUFFER_LEN);//展示进程信息
                 LogHelper.WriteLog(string.Format("process win GetAcceProcess {0} {1}", result, buf.ToString()));
 
@@ -179,11 +179,11 @@ namespace SpeedBall
             }
             else if (result == -1)
             {
-                Console.WriteLine(string.Format("获取进程信息 长度不够"));
+                Console.WriteLine("获取进程信息 长度不够");
             }
             else if (result == -2)
             {
-                Console.WriteLine(string.Format("获取进程信息 没有取到值"));
+                Console.WriteLine("获取进程信息 没有取到值");
             }
             // BeginInvoke returns the parsed list to the UI thread. ProcessList is bound to the
             // ListView and may only be changed there.
@@ -337,8 +337,8 @@ namespace SpeedBall
             // The remaining rows are striped again in their new order.
             SetZeBarEffect();
             accelecrateStatus = Status.Accelecrating;
-            currentPos.Text = string.Format("加速中");
-            additionInfo.Text = string.Format("加速进行中");
+            currentPos.Text = "加速中";
+            additionInfo.Text = "加速进行中";
             accelerate.Content = "正在加速...";
             // This assignment replaces the "accelerating" text at once, so after this method the
             // button reads 深度加速 again.
@@ -361,7 +361,7 @@ namespace SpeedBall
             }
 
             MEMORYSTATUSEX memSt = new MEMORYSTATUSEX();
-            NativeMethods(memSt);
+            GetMemoryStatus(memSt);
             // The subtraction and division are done on the integer fields before the result
             // becomes double, so the result is whole megabytes with the remainder dropped. For
             // example, 8 GiB total and 3 GiB available gives 5368709120 / 1048576 = 5120.
@@ -371,7 +371,7 @@ namespace SpeedBall
                 //低档 清理效果 清理内存腾出空间(MB) 小于15%
                 case AccelerateEffect.Low:
                     {
-                        currentPos.Text = string.Format("内存清理完成啦！");
+                        currentPos.Text = "内存清理完成啦！";
                         currentPos_a.Visibility = Visibility.Hidden;
                         currentPos_b.Visibility = Visibility.Hidden;
                         additionInfo.Text = string.Format("腾出了{0}MB内存", killedMemory.ToString("0"));
@@ -385,16 +385,16 @@ namespace SpeedBall
                         currentPos.Text = string.Format("已清理{0}%的内存占用", Convert.ToInt32(killedRatio));
                         currentPos_a.Visibility = Visibility.Hidden;
                         currentPos_b.Visibility = Visibility.Hidden;
-                        additionInfo.Text = string.Format("快夸我");
+                        additionInfo.Text = "快夸我";
                         break;
                     }
                 //高档 仅出现再也无可清理进程的时刻
                 case AccelerateEffect.Total:
                     {
-                        currentPos.Text = string.Format("运行程序全部清理干净");
+                        currentPos.Text = "运行程序全部清理干净";
                         currentPos_a.Visibility = Visibility.Hidden;
                         currentPos_b.Visibility = Visibility.Hidden;
-                        additionInfo.Text = string.Format("横扫千军棒棒哒");
+                        additionInfo.Text = "横扫千军棒棒哒";
                         // The percentage is shown as at least 1. A ratio that rounds to 0 is
                         // displayed as 1%.
                         textClear1.Text = string.Format("已干掉{0}%内存占用",Convert.ToInt32(killedRatio)==0 ? 1 :Convert.ToInt32(killedRatio));
@@ -419,7 +419,7 @@ namespace SpeedBall
         /// <param name="processList">Input The Process Info List</param>
         private void GetProcessInfo(ObservableCollection<ProcessModel> processList)
         {
-            Console.WriteLine(string.Format("获取进程信息"));
+            Console.WriteLine("获取进程信息");
 
             if (processList.Count != 0)
             {
@@ -442,7 +442,7 @@ namespace SpeedBall
                 }
                 catch (Exception ex)
                 {
-                    LogHelper.WriteLog(string.Format("调用WrapPlugin.dll 异常[{0}]", ex.Message.ToString()));
+                    LogHelper.WriteLog(string.Format("调用WrapPlugin.dll 异常[{0}]", ex.Message));
                 }
                 LogHelper.WriteLog(string.Format("调用WrapPlugin.dll 函数名[GetAcceProcess] 返回值[{0}]", result.ToString
                     ()));
@@ -450,15 +450,15 @@ namespace SpeedBall
             }
             if (result == 0)
             {
-                LogHelper.WriteLog(string.Format("获取进程信息 成功"));
+                LogHelper.WriteLog("获取进程信息 成功");
                 string jsonString = result_string;
                 JObject root = null;
                 try
                 {
-                    LogHelper.WriteLog(string.Format("获取进程信息 parser begin "));
+                    LogHelper.WriteLog("获取进程信息 parser begin ");
                     root = JObject.Parse(jsonString);
                     LogHelper.WriteLog(string.Format("After parsered json. root {0}", root.ToString()));
-                    LogHelper.WriteLog(string.Format("获取进程信息 parser end "));
+                    LogHelper.WriteLog("获取进程信息 parser end ");
                 }
                 catch (Exception px)
                 {
@@ -476,10 +476,10 @@ namespace SpeedBall
                 {
                     LogHelper.WriteLog("root == null");
                 }
-                LogHelper.WriteLog(string.Format("获取进程信息 after  Parse"));
+                LogHelper.WriteLog("获取进程信息 after  Parse");
                 if (processesInfo != null)
                 {
-                    LogHelper.WriteLog(string.Format("processesInfo is not Null Go to Loop."));
+                    LogHelper.WriteLog("processesInfo is not Null Go to Loop.");
                     foreach (var jsonItem in processesInfo)
                     {
                         // Entries whose title contains either name are skipped, so the widget's
@@ -499,13 +499,13 @@ namespace SpeedBall
                         {
                             pm.Size = memUsage_ByByte.ToString("0.00");
                             pm.SizeUnit = "MB";
-                            LogHelper.WriteLog(string.Format("单位转换成-MB内存:{0},unit:{1}", pm.Size.ToString(), pm.SizeUnit));
+                            LogHelper.WriteLog(string.Format("单位转换成-MB内存:{0},unit:{1}", pm.Size, pm.SizeUnit));
                         }
                         else
                         {
                             pm.Size = memUsage_ByByte.ToString("0.00");
                             pm.SizeUnit = "KB";
-                            LogHelper.WriteLog(string.Format("单位转换成-KB内存:{0},unit:{1}", pm.Size.ToString(), pm.SizeUnit));
+                            LogHelper.WriteLog(string.Format("单位转换成-KB内存:{0},unit:{1}", pm.Size, pm.SizeUnit));
                         }
                         // GId keeps the "index" field from the JSON. Accele_Click converts it to
                         // int for groupIndex, so it must be numeric text.
@@ -522,23 +522,23 @@ namespace SpeedBall
                 }
                 LogHelper.WriteLog(string.Format("Original:{0}", processesInfo == null ? 0 : processesInfo.Count));
                 LogHelper.WriteLog(string.Format("Briveren:{0}", processList.Count));
-                LogHelper.WriteLog(string.Format("获取进程信息 after  end"));
+                LogHelper.WriteLog("获取进程信息 after  end");
             }
             else
             {
                 if (-1 == result)
                 {
-                    LogHelper.WriteLog(string.Format("获取进程信息 长度不够"));
-                    Console.WriteLine(string.Format("获取进程信息 长度不够"));
+                    LogHelper.WriteLog("获取进程信息 长度不够");
+                    Console.WriteLine("获取进程信息 长度不够");
                 }
                 else if (-2 == result)
                 {
-                    LogHelper.WriteLog(string.Format("获取进程信息 没有取到值"));
-                    Console.WriteLine(string.Format("获取进程信息 没有取到值"));
+                    LogHelper.WriteLog("获取进程信息 没有取到值");
+                    Console.WriteLine("获取进程信息 没有取到值");
                 }
                 else
                 {
-                    LogHelper.WriteLog(string.Format("获取进程信息 other"));
+                    LogHelper.WriteLog("获取进程信息 other");
                 }
             }
 
@@ -561,16 +561,16 @@ namespace SpeedBall
             switch (state)
             {
                 case MemoryState.Normal:
-                    currentPos.Text = string.Format("当前内存占用");
+                    currentPos.Text = "当前内存占用";
                     currentPos_a.Visibility = Visibility.Visible;
                     currentPos_b.Visibility = Visibility.Visible;
-                    additionInfo.Text = string.Format("可在此关闭卡慢进程哦");
+                    additionInfo.Text = "可在此关闭卡慢进程哦";
                     break;
                 case MemoryState.High:
-                    currentPos.Text = string.Format("您的资源占用偏高了");
+                    currentPos.Text = "您的资源占用偏高了";
                     currentPos_a.Visibility = Visibility.Collapsed;
                     currentPos_b.Visibility = Visibility.Collapsed;
-                    additionInfo.Text = string.Format("管家喊你关闭卡慢进程哦！");
+                    additionInfo.Text = "管家喊你关闭卡慢进程哦！";
                     break;
             }
         }
@@ -584,7 +584,7 @@ namespace SpeedBall
                 return;
             }
             MEMORYSTATUSEX memSt = new MEMORYSTATUSEX();
-            NativeMethods(memSt);
+            GetMemoryStatus(memSt);
             // This is the same whole-megabyte figure of physical memory in use, taken before any
             // kill. It is the denominator for the cleared percentage.
             double memUsage = (memSt.ullTotalPhys - memSt.ullAvailPhys) / 1048576;
@@ -593,7 +593,7 @@ namespace SpeedBall
             {
                 String jsonString = JsonConvert.SerializeObject(item);
                 StringBuilder buf = new StringBuilder(jsonString);
-                LogHelper.WriteLog(string.Format("调用WrapPlugin.dll 函数名[KillAcceProcess] 参数[{0}]", jsonString.ToString()));
+                LogHelper.WriteLog(string.Format("调用WrapPlugin.dll 函数名[KillAcceProcess] 参数[{0}]", jsonString));
 
                 // If KillAcceProcess throws, result stays -1 and the item is handled as not killed.
                 int result = -1;
@@ -626,8 +626,7 @@ namespace SpeedBall
 
             // The percentage is relative to memory in use, not total memory. For example, 512 MB
             // killed against 5120 MB in use gives 10.
-            double percentage = killedMemSize / memUsage * 100;
-            percent = percentage;
+            percent = killedMemSize / memUsage * 100;
             value = killedMemSize;
            
             // The stripes are recoloured after the kill calls return.
@@ -645,7 +644,6 @@ namespace SpeedBall
 
         private void CheckBox_Checked(object sender, RoutedEventArgs e)
         {
-            int num = processViewData.ProcessList.Count;
         }
 
         private void Grid_MouseDown(object sender, MouseButtonEventArgs e)
@@ -742,7 +740,7 @@ namespace SpeedBall
         {
 
         }
-        private void NativeMethods(MEMORYSTATUSEX msex)
+        private void GetMemoryStatus(MEMORYSTATUSEX msex)
         {
 
 
@@ -925,12 +923,12 @@ namespace SpeedBall
                 return true;
             }
         }
-        private void TOSTRING(ObservableCollection<ProcessModel> Briveren)
+        private void LogProcessList(ObservableCollection<ProcessModel> Briveren)
         {
             string sb = "";
-            foreach (var lj in Briveren)
+            foreach (var process in Briveren)
             {
-                sb += lj.ToStringForDebug();
+                sb += process.ToStringForDebug();
                 sb += "\n";
             }
             LogHelper.WriteLog(sb);

@@ -114,17 +114,17 @@ namespace SpeedBall.Common
         private void Clearwork_DoWork(object sender, TaskDataArg ret)
         {
             Evritra.BigData.BigDataMethod.clickEvent(Evritra.BigData.BigDataEvritraWelcomePageEvent.加速);
-            MEMORYSTATUSEX meminfo1 = new MEMORYSTATUSEX();
-            WindowsHelper.GlobalMemoryStatusEx(meminfo1);
+            MEMORYSTATUSEX memBefore = new MEMORYSTATUSEX();
+            WindowsHelper.GlobalMemoryStatusEx(memBefore);
             EvritraBusiness.ClearMemory(null);
-            MEMORYSTATUSEX meminfo2 = new MEMORYSTATUSEX();
-            WindowsHelper.GlobalMemoryStatusEx(meminfo2);
+            MEMORYSTATUSEX memAfter = new MEMORYSTATUSEX();
+            WindowsHelper.GlobalMemoryStatusEx(memAfter);
 
-            LogHelper.Debug(string.Format("[{2}]Clear=={0} -> {1} ", meminfo1.ullAvailPhys, meminfo2.ullAvailPhys, Thread.CurrentThread.ManagedThreadId));
+            LogHelper.Debug(string.Format("[{2}]Clear=={0} -> {1} ", memBefore.ullAvailPhys, memAfter.ullAvailPhys, Thread.CurrentThread.ManagedThreadId));
             // Gain in available physical bytes, clamped to 0 when memory dropped meanwhile;
             // unsigned subtraction would otherwise wrap. Example: 2,000,000,000 before and
             // 2,300,000,000 after gives 300,000,000.
-            ulong addValue = meminfo2.ullAvailPhys > meminfo1.ullAvailPhys ? meminfo2.ullAvailPhys - meminfo1.ullAvailPhys : 0;
+            ulong addValue = memAfter.ullAvailPhys > memBefore.ullAvailPhys ? memAfter.ullAvailPhys - memBefore.ullAvailPhys : 0;
             ret.Result = addValue;
         }
 

@@ -28,12 +28,12 @@ namespace SpeedBall.ViewModel
         //获取可释放内存总和
         public double GetMemorySummary()
         {
-            double temp = 0;
+            double total = 0;
             foreach (ProcessModel item in _ProcessList)
             {
-                temp += item.SizeInMB();
+                total += item.SizeInMB();
             }
-            return temp;
+            return total;
         }
     }
 }

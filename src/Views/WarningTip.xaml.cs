@@ -93,8 +93,7 @@ namespace SpeedBall.Views
         {
             // The close is queued through the dispatcher instead of being called directly from
             // inside the Deactivated event.
-            Action action = new Action(Close);
-            this.Dispatcher.BeginInvoke(action, null);
+            this.Dispatcher.BeginInvoke(new Action(Close), null);
         }
         /// <summary>
         /// All images are hidden first so that exactly one is visible for a known flag, and none
