@@ -156,18 +156,18 @@ namespace SpeedBall.SearchView
 
                 case 18257:
                     {
-                        Application.Current.Dispatcher.BeginInvoke(DelegateOnSendCloseMsg, new object[] { });
+                        Application.Current.Dispatcher.BeginInvoke(DelegateOnSendCloseMsg);
                         break;
                     }
 
 
-                case 18258:
+                case App.WM_SHOWSEARCH:
                     {
 
                         // The flag is set before queuing, so that OnStartupByParam sees it.
                         AppContext.GetInstance().StartupByParamSearch = true;
                         LogHelper.WriteLog("MSG_SHOW");
-                        Application.Current.Dispatcher.BeginInvoke(DelegateOnStartupByParam, new object[] { });
+                        Application.Current.Dispatcher.BeginInvoke(DelegateOnStartupByParam);
                         break;
                     }
 

@@ -310,17 +310,17 @@ namespace SpeedBall.SearchView
 
         private void Work_web_Keyword_DoWork(object sender, TaskDataArg e)
         {
-			string text = e.Param.ToString();
-			if (string.IsNullOrEmpty(text.Trim()))
+			string keyword = e.Param.ToString();
+			if (string.IsNullOrEmpty(keyword.Trim()))
 			{
 				e.Result = new List<SearchItem>();
 				return;
 			}
 
-            LogHelper.WriteLog("Work_web_Keyword  web " + text);
+            LogHelper.WriteLog("Work_web_Keyword  web " + keyword);
             ISearchEngin ise = EnginFactory.GetKeywordsEngine();
             List<SearchItem> result = new List<SearchItem>();
-            ise.SearchText(text, ref result);
+            ise.SearchText(keyword, ref result);
             e.Result = result;
             LogHelper.WriteLog("Work_web_Keyword  web  " + result.Count.ToString());
         }
@@ -784,7 +784,7 @@ namespace SpeedBall.SearchView
 			// count is rewritten further down once the real number of inserted rows is known.
 			if(headindex == -1)
             {
-				bool hasmore = list.Count > 3;
+				bool hasmore = list.Count > NUM_DISPLAY_BASE;
 				headindex = this.List_Insert_Head(cate, hasmore,out head_lvi);
 				SearchItem si = head_lvi.Content as SearchItem;
 				si.Title = si.Title + " (" + (count == -1 ? list.Count : count).ToString() + ")";
@@ -792,7 +792,7 @@ namespace SpeedBall.SearchView
 			}
 
 			int pos = headindex + 1;
-			int num = 0;
+			int added = 0;
 			//增加新条目
 			for (int i = 0; i < list.Count; i++)
 			{
@@ -815,10 +815,10 @@ namespace SpeedBall.SearchView
 				{
 					item.Visibility = Visibility.Collapsed;
 				}
-				++num;
+				++added;
 				if (count != -1)
 				{
-					if (num >= count)
+					if (added >= count)
 						break;
 				}
 			}
@@ -832,8 +832,8 @@ namespace SpeedBall.SearchView
 			{
 				SearchItem si = (this.listResult.Items[headindex] as ListBoxItem).Content as SearchItem;
 				
-				si.Title = this.List_GetHeadName(cate) + " (" + num.ToString() + ")";
-				si.HasMore = list.Count > 3;
+				si.Title = this.List_GetHeadName(cate) + " (" + added.ToString() + ")";
+				si.HasMore = list.Count > NUM_DISPLAY_BASE;
 			}
 
 			this.Dispatcher.BeginInvoke(new Action(UI_Layout_Data_New));
@@ -845,7 +845,7 @@ namespace SpeedBall.SearchView
 				if (EnginFactory.GetLocalFileEngine().IsDBInited == false && list.Count == 0)
 				{
 					List_AddInitPanel();
-					LogHelper.WriteLog(string.Format("出现"));
+					LogHelper.WriteLog("出现");
 					LogHelper.WriteLog(string.Format("cate :{0}", cate));
 					LogHelper.WriteLog(string.Format("list.Count {0}", list.Count));
 					LogHelper.WriteLog(string.Format("GetLocalFileEngine().IsInited {0}", EnginFactory.GetLocalFileEngine().IsDBInited));
@@ -912,7 +912,7 @@ namespace SpeedBall.SearchView
             SearchItem si = (this.listResult.Items[headindex] as ListBoxItem).Content as SearchItem;
             int total_num = WEB_RESULT_COUNT + CMS_RESULT_COUNT;
             si.Title = this.List_GetHeadName(cate) + " (" + total_num.ToString() + ")";
-            si.HasMore = (WEB_RESULT_COUNT + CMS_RESULT_COUNT) > 3;
+            si.HasMore = (WEB_RESULT_COUNT + CMS_RESULT_COUNT) > NUM_DISPLAY_BASE;
 
             this.listResult.EndInit();
             this.Dispatcher.BeginInvoke(new Action(UI_Layout_Data_New));
@@ -952,7 +952,7 @@ namespace SpeedBall.SearchView
 			ListBoxItem head_lvi = null;
 			if (headindex == -1)
 			{
-				bool hasmore = list.Count > 3;
+				bool hasmore = list.Count > NUM_DISPLAY_BASE;
 				headindex = this.List_Insert_Head(cate, hasmore, out head_lvi);
 				SearchItem si = head_lvi.Content as SearchItem;
 				si.Title = si.Title + " (" + (count == -1 ? list.Count : count).ToString() + ")";
@@ -996,7 +996,7 @@ namespace SpeedBall.SearchView
 			} else {
 				SearchItem si = (this.listResult.Items[headindex] as ListBoxItem).Content as SearchItem;
 				si.Title = this.List_GetHeadName(cate) + " (" + (this.WEB_RESULT_COUNT + this.CMS_RESULT_COUNT).ToString() + ")";
-				// This header uses ">=" NUM_DISPLAY_BASE, while the other groups use "> 3", so
+				// This header uses ">=" NUM_DISPLAY_BASE, while the other groups use ">", so
 				// three rows already show the "more" checkbox here.
 				si.HasMore = (this.WEB_RESULT_COUNT + this.CMS_RESULT_COUNT) >= NUM_DISPLAY_BASE;
 			}
@@ -1043,7 +1043,7 @@ namespace SpeedBall.SearchView
 			//如果找不到表头，需要先插入
 			ListBoxItem head_lvi = null;
 			if ( headindex == -1 ) {
-				bool hasmore = list.Count > 3;
+				bool hasmore = list.Count > NUM_DISPLAY_BASE;
 				headindex = this.List_Insert_Head( cate, hasmore, out head_lvi );
 				SearchItem si = head_lvi.Content as SearchItem;
 				si.Title = si.Title + " (" + (count == -1 ? list.Count : count).ToString() + ")";
@@ -1055,7 +1055,7 @@ namespace SpeedBall.SearchView
 			while ( ( ( this.listResult.Items[headindex] as ListBoxItem ).Content as SearchItem ).Category == cate_CMS ) {
 				--headindex;
 			}
-			int num = 0;
+			int added = 0;
 			//增加新条目
 			this.WEB_RESULT_COUNT = 0;
 			for ( int i = 0; i < list.Count; i++ ) {
@@ -1075,13 +1075,13 @@ namespace SpeedBall.SearchView
 				if ( i >= showcount ) {
 					item.Visibility = Visibility.Collapsed;
 				}
-				++num;
+				++added;
 				// 只统计WEB 条目数
 				this.WEB_RESULT_COUNT++;
 				if ( count != -1 ) {
 					// The check runs after the insert and uses ">", so up to count + 1 rows are
 					// added; WEBSITE_SUM_COUNT trimming below then removes the surplus.
-					if ( num > count )
+					if ( added > count )
 						break;
 				}
 			}
@@ -1095,12 +1095,12 @@ namespace SpeedBall.SearchView
 			} else {
 				SearchItem si = (this.listResult.Items[headindex] as ListBoxItem).Content as SearchItem;
 				if ( cate != "web" ) {
-					si.Title = this.List_GetHeadName( cate ) + " (" + num.ToString() + ")";
+					si.Title = this.List_GetHeadName( cate ) + " (" + added.ToString() + ")";
 				} else {
 					si.Title = this.List_GetHeadName( cate ) + " (" + ( this.WEB_RESULT_COUNT + this.CMS_RESULT_COUNT ).ToString() + ")";
 					System.Console.WriteLine($"List_Update_Web - Web {WEB_RESULT_COUNT} CMS {CMS_RESULT_COUNT} Sum {WEB_RESULT_COUNT + CMS_RESULT_COUNT}");
 				}
-				si.HasMore = list.Count > 3;
+				si.HasMore = list.Count > NUM_DISPLAY_BASE;
 			}
 
 			this.Dispatcher.BeginInvoke(new Action(UI_Layout_Data_New));
@@ -1233,8 +1233,8 @@ namespace SpeedBall.SearchView
 			// Once the user types, focus is no longer returned to the previous window on hide.
 			itr_last_window = IntPtr.Zero;
 			Search_Data();
-			bool flag = this.CancelHiding();
-            LogHelper.Debug("取消隐藏" + flag.ToString());
+			bool canceled = this.CancelHiding();
+            LogHelper.Debug("取消隐藏" + canceled.ToString());
             Action x = BigData_ReportText;
             // The typed text is reported 3 s later; if the box has been cleared by then, nothing
             // is sent.
@@ -1265,17 +1265,17 @@ namespace SpeedBall.SearchView
 
 		private void Work_app_DoWork(object sender, TaskDataArg e)
 		{
-			string text = e.Param.ToString();
-			if (string.IsNullOrEmpty(text.Trim()))
+			string keyword = e.Param.ToString();
+			if (string.IsNullOrEmpty(keyword.Trim()))
 			{
 				e.Result = new List<SearchItem>();
 				return;
 			}
 
-			LogHelper.WriteLog("Work_file_DoWork  app " + text);
+			LogHelper.WriteLog("Work_file_DoWork  app " + keyword);
 			ISearchEngin ise = EnginFactory.GetAppEngine();
 			List<SearchItem> result = new List<SearchItem>();
-			ise.SearchText(text, ref result);
+			ise.SearchText(keyword, ref result);
 			e.Result = result;
 			LogHelper.WriteLog("Work_file_DoWork  app  " + result.Count.ToString());
 		}
@@ -1288,17 +1288,17 @@ namespace SpeedBall.SearchView
 
 		private void Work_web_DoWork(object sender, TaskDataArg e)
 		{
-			string text = e.Param.ToString();
-			if (string.IsNullOrEmpty(text.Trim()))
+			string keyword = e.Param.ToString();
+			if (string.IsNullOrEmpty(keyword.Trim()))
 			{
 				e.Result = new List<SearchItem>();
 				return;
 			}
 
-			LogHelper.WriteLog("Work_file_DoWork  web " + text);
+			LogHelper.WriteLog("Work_file_DoWork  web " + keyword);
 			ISearchEngin ise = EnginFactory.GetWebEngine();
 			List<SearchItem> result = new List<SearchItem>();
-			ise.SearchText(text, ref result);
+			ise.SearchText(keyword, ref result);
 			e.Result = result;
 			LogHelper.WriteLog("Work_file_DoWork  web  " + result.Count.ToString());
 		}
@@ -1319,17 +1319,17 @@ namespace SpeedBall.SearchView
 		/// </summary>
 		private void Work_file_DoWork(object sender, TaskDataArg e)
 		{
-			string text = e.Param.ToString();
-			if (string.IsNullOrEmpty(text.Trim()))
+			string keyword = e.Param.ToString();
+			if (string.IsNullOrEmpty(keyword.Trim()))
 			{
 				e.Result = new List<SearchItem>();
 				return;
 			}
 
-			LogHelper.WriteLog("Work_file_DoWork  file" + text);
+			LogHelper.WriteLog("Work_file_DoWork  file" + keyword);
 			ISearchEngin ise = EnginFactory.GetLocalFileEngine();
 			List<SearchItem> result = new List<SearchItem>();
-			ise.SearchText(text, ref result);
+			ise.SearchText(keyword, ref result);
 			e.Result = result;
 			LogHelper.WriteLog("Work_file_DoWork  result" + result.Count.ToString());
 		}
@@ -1857,8 +1857,8 @@ namespace SpeedBall.SearchView
 			if (this.hasWorked == false)
             {
 				//是否是目前活动窗口
-				emActive flag = this.checkIsActive();
-				if(flag==emActive.WebBrowser)
+				emActive active = this.checkIsActive();
+				if(active==emActive.WebBrowser)
                 {
 					return;
                 }
@@ -1880,7 +1880,7 @@ namespace SpeedBall.SearchView
 					return;//在区域内，则不做处理
 				}
 
-				LogHelper.WriteLog("鼠标离开,2s后消失 " + flag.ToString());
+				LogHelper.WriteLog("鼠标离开,2s后消失 " + active.ToString());
 				LogHelper.WriteLog("is mouse pos " + Mouse.GetPosition(( (IInputElement)this )).ToString());
 				LogHelper.WriteLog("is RenderSize " + ( new Rect(RenderSize) ).ToString() + ( new Rect( RenderSize ).Contains( Mouse.GetPosition( this ) ) ) );
 				LogHelper.WriteLog("is mouse over " + IsMouseOver.ToString() + " , " + ucwebbrowser.IsWebOver());
@@ -1964,12 +1964,12 @@ namespace SpeedBall.SearchView
 			}
 			{
 				//是否是目前活动窗口
-				emActive flag = this.checkIsActive();
+				emActive active = this.checkIsActive();
 				// Deactivation is ignored while this window or its web pane holds activation, so
 				// moving focus between the two does not hide the panel.
-				if (flag != emActive.None)
+				if (active != emActive.None)
 				{
-					LogHelper.Debug("窗口关闭被取消,当前激活的窗口是"+flag.ToString());
+					LogHelper.Debug("窗口关闭被取消,当前激活的窗口是"+active.ToString());
 					return;
 				}
 

@@ -87,7 +87,7 @@ namespace SpeedBall.SearchView
             else
             {
                 // Queued on the current thread's dispatcher, so it runs after this call returns.
-                Dispatcher.CurrentDispatcher.BeginInvoke(showWebBrowser, new object[] { false });
+                Dispatcher.CurrentDispatcher.BeginInvoke(showWebBrowser, false);
             }
         }
 
@@ -100,12 +100,12 @@ namespace SpeedBall.SearchView
             if (item.IsChecked ?? false)
             {
                 CheckButton(item);
-                Dispatcher.CurrentDispatcher.BeginInvoke(showWebBrowser, new object[] { true });
+                Dispatcher.CurrentDispatcher.BeginInvoke(showWebBrowser, true);
             }
             else
             {
                 UncheckButton(item);
-                Dispatcher.CurrentDispatcher.BeginInvoke(showWebBrowser, new object[] { false });
+                Dispatcher.CurrentDispatcher.BeginInvoke(showWebBrowser, false);
             }
 
 
@@ -121,8 +121,7 @@ namespace SpeedBall.SearchView
             var info = item.Content as ItemInfo;
 
           
-            Action<string, string> doCommand = EvritraBusiness.RunCommand;
-            Dispatcher.CurrentDispatcher.BeginInvoke(doCommand, new object[] { info.Command, info.Param });
+            Dispatcher.CurrentDispatcher.BeginInvoke(new Action<string, string>(EvritraBusiness.RunCommand), info.Command, info.Param);
 
             if (info.Title == "日历")
             {
