@@ -106,9 +106,9 @@ namespace SpeedBall.Controls
             // before being handed to CEF initialisation.
             var newcmd = Environment.CommandLine + "  --multi_threaded_message_loop";
 
-            // The style value is passed through as an opaque number; the rectangle is truncated to
-            // whole pixels before being sent.
-            var windowparam = string.Format(@"{{""x"":{0}, ""y"" : {1}, ""width"" : {2}, ""height"" : {3}, ""style"" : {4}}}", (int)rectsize.Left, (int)rectsize.Top, (int)rectsize.Width, (int)rectsize.Height, -2147352576);
+            // The window starts with the hidden popup style; the rectangle is truncated to whole
+            // pixels before being sent.
+            var windowparam = string.Format(@"{{""x"":{0}, ""y"" : {1}, ""width"" : {2}, ""height"" : {3}, ""style"" : {4}}}", (int)rectsize.Left, (int)rectsize.Top, (int)rectsize.Width, (int)rectsize.Height, CelWrap.CEF_WRAPPER_WINDOW_STYLE_POPWINDOW_HIDE);
 
             var threadAction = new ThreadStart(() =>
             {

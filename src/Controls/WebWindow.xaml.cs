@@ -379,25 +379,24 @@ namespace SpeedBall.Controls
                     }
                     if (String.IsNullOrEmpty(url))
                     {
-                        var t = ReflectionService.ReflectGetProperty(browser.Document, "activeElement");
-                        string s = t.GetType().ToString();
-                        if (s == "mshtml.HTMLAnchorElementClass")
+                        var active = ReflectionService.ReflectGetProperty(browser.Document, "activeElement");
+                        string typeName = active.GetType().ToString();
+                        if (typeName == "mshtml.HTMLAnchorElementClass")
                         {
-                            url = ReflectionService.ReflectGetProperty(t, "IHTMLAnchorElement_href").ToString();
+                            url = ReflectionService.ReflectGetProperty(active, "IHTMLAnchorElement_href").ToString();
                         }
                         else
                         {
                             // The active element can be a node inside the link, so parents are
                             // walked up to the nearest anchor.
-                            object tt = null;
-                            tt = t;
-                            s = tt.GetType().ToString();
-                            while (s != "mshtml.HTMLAnchorElementClass")
+                            object node = active;
+                            typeName = node.GetType().ToString();
+                            while (typeName != "mshtml.HTMLAnchorElementClass")
                             {
-                                tt = ReflectionService.ReflectGetProperty(tt, "IHTMLDOMNode_parentNode");
-                                s = tt.GetType().ToString();
+                                node = ReflectionService.ReflectGetProperty(node, "IHTMLDOMNode_parentNode");
+                                typeName = node.GetType().ToString();
                             }
-                            url = ReflectionService.ReflectGetProperty(tt, "IHTMLAnchorElement_href").ToString();
+                            url = ReflectionService.ReflectGetProperty(node, "IHTMLAnchorElement_href").ToString();
                         }
 
                     }

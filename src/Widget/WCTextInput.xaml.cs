@@ -695,9 +695,8 @@ namespace SpeedBall.Widget
         {
             if (this.txtInput.Text == "")
             {
-                string tmp = SpeedBall.HotWords.GetInstance().GetAHotWord();
-                hotword = tmp;
-                if (tmp == "")
+                hotword = SpeedBall.HotWords.GetInstance().GetAHotWord();
+                if (hotword == "")
                 {
                     hotword = "主人，试试网页搜索吧";
                 }

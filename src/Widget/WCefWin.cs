@@ -101,7 +101,7 @@ namespace SpeedBall.Widget
             string loadUrl = "https://www.bilibili.com/";
             // The browser sits 20 below the top and is 50 shorter than the window; for a 400x300
             // window the params hold width 400 and height 250.
-            string windowparam = string.Format("{{\"x\":0, \"y\" : 20, \"width\" : {0}, \"height\" : {1}, \"style\" : 1442840576}}", (int) window.Width, ((int) window.Height) - 50);
+            string windowparam = string.Format("{{\"x\":0, \"y\" : 20, \"width\" : {0}, \"height\" : {1}, \"style\" : {2}}}", (int) window.Width, ((int) window.Height) - 50, CelWrap.CEF_WRAPPER_WINDOW_STYLE_CHIILD);
             // The flag is appended to the host command line so CEF runs its own message loop.
             string cef_cmd = Environment.CommandLine + "  --multi_threaded_message_loop";
             // Init, callback registration and browser creation must run in this order on one

@@ -231,20 +231,20 @@ namespace SpeedBall.Widget
             EvritraBusiness.GetGameNoDisStatus();
 
             //置顶与贴边
-            int result = EvritraBusiness.GetTopMostModel();
-            int result2 = EvritraBusiness.GetTieModel();
+            int topMostModel = EvritraBusiness.GetTopMostModel();
+            int tieModel = EvritraBusiness.GetTieModel();
 
             // Both checkbox pairs are filled from stored values before any handler is attached.
             // Showing the stored state therefore does not save it again or record click events.
-            cbBallTopMost.IsChecked = (result == 1);
-            cbBallTie.IsChecked = (result2 == 1);
+            cbBallTopMost.IsChecked = (topMostModel == 1);
+            cbBallTie.IsChecked = (tieModel == 1);
 
-            cbBallTopMost_new.IsChecked = (result == 1);
-            cbBallTie_new.IsChecked = (result2 == 1);
+            cbBallTopMost_new.IsChecked = (topMostModel == 1);
+            cbBallTie_new.IsChecked = (tieModel == 1);
 
             //搜索方框
-            int result1 = EvritraBusiness.GetBallUsingSearchModel();
-            cbQuickSearch.IsChecked = (result1 == 1);
+            int usingSearchModel = EvritraBusiness.GetBallUsingSearchModel();
+            cbQuickSearch.IsChecked = (usingSearchModel == 1);
 
             //注册置顶与贴边事件
             cbBallTopMost.Checked += new RoutedEventHandler(cbBallTopMost_Checked);
@@ -345,8 +345,8 @@ namespace SpeedBall.Widget
 
         private void CheckStatus()
         {
-            var item = 0;
-            var item1 = 0;
+            var funcVisible = 0;
+            var softVisible = 0;
 
             for (int i = 0; i < funcPanel.Children.Count; i++)
             {
@@ -360,17 +360,17 @@ namespace SpeedBall.Widget
 
                 if (visibly.First() == Visibility.Visible)
                 {
-                    item++;
+                    funcVisible++;
                 }
             }
 
             // Only exact counts change the state. For example, 4 visible buttons set Normal, 6 set
             // More, and any other count keeps the previous value.
-            if (item == Amount_FuncNormal)
+            if (funcVisible == Amount_FuncNormal)
             {
                 funcDisPlayState = FuncDisPlayState.Normal;
             }
-            if (item == Amount_FuncMore)
+            if (funcVisible == Amount_FuncMore)
             {
                 funcDisPlayState = FuncDisPlayState.More;
             }
@@ -385,17 +385,17 @@ namespace SpeedBall.Widget
 
                 if (visibly.First() == Visibility.Visible)
                 {
-                    item1++;
+                    softVisible++;
                 }
             }
 
             // With 2 visible buttons the state is Normal, with 4 it is More, and any other count
             // leaves it unchanged.
-            if (item1 == Amount_SoftNormal)
+            if (softVisible == Amount_SoftNormal)
             {
                 softwareDisPlayState = SoftwareDisPlayState.Normal;
             }
-            if (item1 == Amount_SoftMore)
+            if (softVisible == Amount_SoftMore)
             {
                 softwareDisPlayState = SoftwareDisPlayState.More;
             }
@@ -440,11 +440,11 @@ namespace SpeedBall.Widget
             // matching name keeps its current visibility.
             foreach (ButtonBase item in funcPanel.Children)
             {
-                foreach (var item1 in displayCollectionMerge.funcList)
+                foreach (var display in displayCollectionMerge.funcList)
                 {
-                    if (item1.name == item.Name)
+                    if (display.name == item.Name)
                     {
-                        item.Visibility = item1.visiblity;
+                        item.Visibility = display.visiblity;
                         break;
                     }
                 }
@@ -452,11 +452,11 @@ namespace SpeedBall.Widget
 
             foreach (ButtonBase item in softPanel.Children)
             {
-                foreach (var item1 in displayCollectionMerge.softList)
+                foreach (var display in displayCollectionMerge.softList)
                 {
-                    if (item1.name == item.Name)
+                    if (display.name == item.Name)
                     {
-                        item.Visibility = item1.visiblity;
+                        item.Visibility = display.visiblity;
                         break;
                     }
                 }

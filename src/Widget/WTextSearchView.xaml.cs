@@ -25,9 +25,9 @@ namespace SpeedBall.Widget
         public IntPtr Handle { get; internal set; }
         public bool isCancelShowing = false;
         private bool isMouseInWnd = false;//mouse is  move into Window's rect
-        object ooo_isMouseInWnd = new object();
+        object isMouseInWndLock = new object();
         private bool isWndowActive = false;
-        object ooo_isWndowActive = new object();
+        object isWndowActiveLock = new object();
         private bool isTryShowMentor = false;
         static private WTextSearchView _instance;
         public bool hasWorked;
@@ -422,7 +422,7 @@ namespace SpeedBall.Widget
             LogHelper.Debug("Uccefbrowser_OnMouseUIEnter " + isenter.ToString());
             if (!this.Dispatcher.CheckAccess())
             {
-                lock (ooo_isMouseInWnd)
+                lock (isMouseInWndLock)
                 {
                     isMouseInWnd = isenter;
                 }
@@ -491,8 +491,6 @@ namespace SpeedBall.Widget
 
             time_lastShow = DateTime.Now;
         }
-
-        int n = 1;
 
         emFrameLayout cur_frame_layout = emFrameLayout.Suspend_Normal;
 
@@ -588,7 +586,7 @@ namespace SpeedBall.Widget
         private void Uccefbrowser_UnActived(bool isactive)
         {
             LogHelper.Debug("浏览器焦点 cef ative " + isactive.ToString());
-            lock (ooo_isWndowActive)
+            lock (isWndowActiveLock)
             {
                 isWndowActive = isactive;
             }
@@ -681,7 +679,7 @@ namespace SpeedBall.Widget
         {
             LogHelper.Debug("ENTER");
             
-            lock (ooo_isMouseInWnd)
+            lock (isMouseInWndLock)
             {
                 isMouseInWnd = true;
             }
@@ -692,7 +690,7 @@ namespace SpeedBall.Widget
         private void Window_MouseLeave(object sender, MouseEventArgs e)
         {
             LogHelper.Debug("LEAVE");
-            lock (ooo_isMouseInWnd)
+            lock (isMouseInWndLock)
             {
                 isMouseInWnd = false;
             }
@@ -927,7 +925,7 @@ namespace SpeedBall.Widget
         {
             LogHelper.Debug("★text search Window_Activated \t[" + currentState.ToString());
 
-            lock (ooo_isWndowActive)
+            lock (isWndowActiveLock)
             {
                 isWndowActive = true;
             }
@@ -940,7 +938,7 @@ namespace SpeedBall.Widget
         {
             LogHelper.Debug("☆text search Window_Deactivated \t[" + currentState.ToString());
 
-            lock (ooo_isWndowActive)
+            lock (isWndowActiveLock)
             {
                 isWndowActive = false;
             }
