@@ -380,7 +380,7 @@ namespace SpeedBall
 			InputMethod.Current.ImeConversionMode = ImeConversionModeValues.NoConversion;
 			InputMethod.SetIsInputMethodEnabled(this, false);
 			this.TryShowMentorWindow();
-						// Runs at ApplicationIdle so the game setting and preload work start after the window
+			// Runs at ApplicationIdle so the game setting and preload work start after the window
 			// is drawn.
 			base.Dispatcher.BeginInvoke(new Action(this.Load_Event_UI_Base), DispatcherPriority.ApplicationIdle);
 			MainWindow.ShowTextSearchView_StartupParam();
